@@ -556,7 +556,7 @@ public static class GameObjectSpriteRendererExtensions {
     /// otherwise after the dim phase. If times is zero or less, times-- never reaches zero and the
     /// loop never ends.
     /// </summary>
-    public static IEnumerator Flash(this GameObject self, float duration, float wait, int times, float minAlpha, Action completion) {
+    public static IEnumerator Flash(this GameObject self, float duration, float wait, int times, float minAlpha, Action completion = null) {
         float diffPerSecond = 1f / duration;
         bool startDimming = self.GetAlpha() > minAlpha;
         bool first = true;
@@ -665,5 +665,19 @@ public static class GameObjectTextExtensions {
             return 0;
         }
         return text.fontSize;
+    }
+}
+
+public static class GameObjectColliderExtensions {
+    /// <summary>
+    /// A disabled 2D collider marks an actor as inactive: Game skips its update and the character
+    /// no longer meets it.
+    /// </summary>
+    public static void SetColliderEnabled(this GameObject self, bool enabled) {
+        self.GetComponent<Collider2D>().enabled = enabled;
+    }
+
+    public static bool ColliderEnabled(this GameObject self) {
+        return self.GetComponent<Collider2D>().enabled;
     }
 }

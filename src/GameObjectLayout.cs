@@ -1,13 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public class GameObjectLayout
+public static class GameObjectLayout
 {
-	public GameObjectLayout ()
-	{
-	}
-
-	public static void LayoutHorizontallyCentered(List<GameObject> objects, GameObject centerOn, float gap)
+	public static void LayoutHorizontallyCentered(this List<GameObject> objects, GameObject centerOn = null, float spacing = 0)
 	{
 		// Nothing to lay out on an empty list, and objects[0] below would throw.
 		if (objects.Count == 0) {
@@ -23,7 +19,7 @@ public class GameObjectLayout
 			// fractions of its width.
 			centerOn = objects [0].transform.parent.gameObject;
 		}
-		totalWidth += gap * (objects.Count  - 1);
+		totalWidth += spacing * (objects.Count  - 1);
 
 		// Half the leftover width goes on each side; it turns negative when the row is wider than
 		// the target.
@@ -33,13 +29,13 @@ public class GameObjectLayout
 			float x = centerOn.GetRectTransformLocalTopLeft ().x + leftPadding;
 			foreach (var obj in objects) {
 				obj.SetRectTransformLocalPositionLeft (x);
-				x += obj.GetWidth () + gap;
+				x += obj.GetWidth () + spacing;
 			}
 		} else {
 			float x = leftPadding / centerOn.GetWidth ();
 			foreach (var obj in objects) {
 				obj.SetRectTransformPositionLeftRelativeToParent(x);
-				x += (obj.GetWidth () + gap) / centerOn.GetWidth ();
+				x += (obj.GetWidth () + spacing) / centerOn.GetWidth ();
 			}
 		}
 	}

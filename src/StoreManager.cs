@@ -4,7 +4,6 @@ using Soomla;
 using Soomla.Store;
 using System.Linq;
 using System.Collections.Generic;
-using SimpleJSON;
 
 /// <summary>
 /// Single persistent store hub that forwards Soomla events as the static CurrencyBalanceChanged and
