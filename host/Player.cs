@@ -103,14 +103,18 @@ public class Player
     }
 
     /// <summary>
-    /// The object's name; where several objects on the screen share it, the name of its parent
-    /// before it ("iap(Clone)#2/PriceLabel"), or its place among them ("iap(Clone)#2").
+    /// The object's name; where several objects on the screen share it, its parent's name before
+    /// it when that tells them apart ("StoreItemButton(Clone)#4/TextLabel"), else its place among
+    /// them ("StoreItemButton(Clone)#4").
     /// </summary>
     static string ScreenName(GameObject o)
     {
         var same = Visible().Where(v => v.name == o.name).ToList();
         if (same.Count == 1) { return o.name; }
-        if (o.transform.parent != null) { return ScreenName(o.transform.parent.gameObject) + "/" + o.name; }
+        if (o.transform.parent != null && same.Select(v => v.transform.parent).Distinct().Count() == same.Count)
+        {
+            return ScreenName(o.transform.parent.gameObject) + "/" + o.name;
+        }
         return o.name + "#" + (same.IndexOf(o) + 1);
     }
 }

@@ -8,10 +8,10 @@ using UnityEngine;
 /// </summary>
 public class Character : MonoBehaviour {
     // Jump speed and gravity are in screen heights, so the jump looks the same on every screen.
-    // The bottom rises 2.2² / (2 × 5) = 0.48 screen above the ground, so the top (0.2 screen
-    // higher, from a ground at 0.15 screen) stays below the top edge, and it stays above an enemy
-    // 0.2 screen high for 2 × √(2 × 0.28 / 5) ≈ 0.67 s.
-    static readonly float JumpSpeedFactor = 2.2f;
+    // The bottom rises 1.8² / (2 × 5) = 0.32 screen above the ground, so the top (0.2 screen
+    // higher, from a ground at 0.15 screen) stays below the beams in the upper rows, and it stays
+    // above an enemy 0.2 screen high for 2 × √(2 × 0.12 / 5) ≈ 0.44 s.
+    static readonly float JumpSpeedFactor = 1.8f;
     static readonly float GravityFactor = 5f;
     static readonly float InvincibleDuration = 2f;
 
