@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -16,7 +18,7 @@ public sealed class Session : IDisposable
 
     public Player Player { get; private set; }
     public Game Game { get { return Player.Game; } }
-    public string DataPath { get; } = Directory.CreateTempSubdirectory("runner-test").FullName;
+    public string DataPath { get; } = Directory.CreateTempSubdirectory("runner-device").FullName;
 
     /// <summary>The server's data folder; null is the data shipped in stubs/.</summary>
     public Session(string serverFolder = null)
@@ -24,11 +26,18 @@ public sealed class Session : IDisposable
         Engine.DataPath = DataPath;
         Parse.ParseClient.DataFolder = serverFolder;
         Console.SetOut(output);
+        Start();
+    }
+
+    /// <summary>A new process starts with the game's static callbacks unset.</summary>
+    void Start()
+    {
+        StoreManager.CurrencyBalanceChanged = null;
+        StoreManager.GoodBalanceChanged = null;
         Player = new Player();
     }
 
     public string Output { get { return output.ToString(); } }
-
     public string Show() { return Player.Show(); }
 
     public void Do(params string[] commands)
@@ -36,11 +45,27 @@ public sealed class Session : IDisposable
         foreach (var command in commands) { Player.Do(command); }
     }
 
+    /// <summary>Plays frames until the condition holds, at most the given seconds; tells whether it held.</summary>
+    public bool Until(Func<bool> condition, float seconds = 120)
+    {
+        for (var i = 0; i < seconds * 60 && !condition(); i++) { Engine.Frame(); }
+        return condition();
+    }
+
+    /// <summary>Starts a round, runs into what ends it, and declines to continue.</summary>
+    public void PlayToGameOver()
+    {
+        Do("tap");
+        Until(() => Game.gameState == Game.GameState.Continue || Game.gameState == Game.GameState.FadingToGameOver);
+        if (Game.gameState == Game.GameState.Continue) { Do("click continueNoThanksBtn"); }
+        Until(() => Game.gameState == Game.GameState.GameOver, 2);
+    }
+
     /// <summary>Quits and starts the program again on the same device.</summary>
     public void Restart()
     {
         Engine.Quit();
-        Player = new Player();
+        Start();
     }
 
     public void Dispose()
@@ -49,5 +74,32 @@ public sealed class Session : IDisposable
         Engine.Reset();
         Parse.ParseClient.DataFolder = null;
         Engine.DataPath = null;
+    }
+
+    /// <summary>
+    /// A server folder with the shipped config changed by the given keys, and the given zones (or
+    /// the shipped ones).
+    /// </summary>
+    public static string Server(string configChanges = "{}", string zones = null)
+    {
+        var folder = Directory.CreateTempSubdirectory("runner-server").FullName;
+        var shipped = Path.Combine(AppContext.BaseDirectory, "ParseData");
+        var config = JsonNode.Parse(File.ReadAllText(Path.Combine(shipped, "config.json"))).AsObject();
+        foreach (var change in JsonNode.Parse(configChanges).AsObject().ToList()) { config[change.Key] = change.Value?.DeepClone(); }
+        File.WriteAllText(Path.Combine(folder, "config.json"), config.ToJsonString());
+        File.WriteAllText(Path.Combine(folder, "Zone.json"), zones ?? File.ReadAllText(Path.Combine(shipped, "Zone.json")));
+        return folder;
+    }
+
+    /// <summary>One zone of each type, 16 rows of 16, each with the tiles given as row, column, tile.</summary>
+    public static string Zones(params int[] tiles)
+    {
+        var zones = new[] { 1, 2, 10, 11, 12 }.Select(type =>
+        {
+            var layout = Enumerable.Range(0, 16).Select(_ => new int[16]).ToArray();
+            for (var i = 0; i < tiles.Length; i += 3) { layout[tiles[i]][tiles[i + 1]] = tiles[i + 2]; }
+            return "{\"objectId\":\"z" + type + "\",\"zoneType\":" + type + ",\"layout\":[" + string.Join(",", layout.Select(r => "[" + string.Join(",", r) + "]")) + "]}";
+        });
+        return "[" + string.Join(",", zones) + "]";
     }
 }
