@@ -8,6 +8,9 @@ using Xunit;
 /// <summary>One short test for each job in shared/JOBS.md, as a person plays it.</summary>
 public class JobTests
 {
+    /// <summary>A server whose zones each hold a girl on the ground, so a run soon ends.</summary>
+    static readonly string GirlZones = Session.Zones(15, 2, 1000);
+
     static int Number(string screen, string name)
     {
         return int.Parse(Regex.Match(screen, "text " + Regex.Escape(name) + ": x?(\\d+)").Groups[1].Value);
@@ -55,6 +58,126 @@ public class JobTests
             Assert.Contains("Subway(Clone)(Subway)", screens);
             Assert.Contains("state: Playing", session.Show());
             Assert.True(Number(session.Show(), "gameDistanceLabel") > 500);
+            // The awards at 100 m and 500 m are the only coins in these zones.
+            Assert.Contains("text gameCoinsLabel: 150", session.Show());
+        }
+    }
+
+    [Fact]
+    public void TheCharacterJumpsOverAnEnemyOnTheGround()
+    {
+        using (var session = new Session(Session.Server("{}", GirlZones)))
+        {
+            var character = session.Game.character;
+            var girl = session.Game.girl;
+            var ground = character.GetBottom();
+            session.Do("tap");
+            Assert.True(session.Until(() => girl.ColliderEnabled() && girl.GetLeft() - character.GetRight() < 2.5f));
+            session.Do("tap");
+            Assert.True(character.GetBottom() > ground);
+            Assert.True(session.Until(() => girl.GetRight() < character.GetLeft(), 2));
+            Assert.Contains("state: Playing", session.Show());
+        }
+    }
+
+    [Fact]
+    public void PickUpsAddCoinsGemsAndRagsAndAnOrbGivesAMount()
+    {
+        // Coins along the ground, and a gem marker that zones fill at once.
+        using (var session = new Session(Session.Server("{\"GemSpawnTime\": 0}", Session.Zones(15, 2, 1, 15, 3, 1, 15, 6, 4))))
+        {
+            var game = session.Game;
+            var gems = StoreManager.GetNumberOfGems();
+            // The second round's first zone holds a blue orb.
+            Storage.IncrementNumberOfRoundsPlayed();
+            session.Do("tap");
+
+            // The rag, then the orb, where the character runs, as a zone places them.
+            game.rag.SetPosition(game.character.GetPosition());
+            game.rag.SetColliderEnabled(true);
+            session.Do("wait 0.1");
+            Assert.Contains("text gameRagCountLabel: x1", session.Show());
+            Assert.Contains("character(character_rag)", session.Show());
+            Engine.Objects.First(o => o.name == "BlueOrb(Clone)").SetPosition(game.character.GetPosition());
+            session.Do("wait 0.1");
+            Assert.False(game.character.GetComponent<Character>().CharacterIsNormalOrRag());
+
+            session.Do("wait 4");
+            Assert.True(Number(session.Show(), "gameCoinsLabel") >= 2);
+            Assert.True(StoreManager.GetNumberOfGems() > gems);
+        }
+    }
+
+    [Fact]
+    public void AnEnemyDropsAMountThenEndsTheRun()
+    {
+        using (var session = new Session(Session.Server("{}", GirlZones)))
+        {
+            Storage.SetSelectedMount(PowerupType.PermanentMountUnicorn);
+            session.Restart();
+            Assert.Contains("character(character_unicorn)", session.Show());
+            session.Do("tap");
+            var character = session.Game.character.GetComponent<Character>();
+            Assert.True(session.Until(() => character.CharacterIsNormal()));
+            Assert.Equal(Game.GameState.Playing, session.Game.gameState);
+            Assert.True(session.Until(() => session.Game.gameState == Game.GameState.Continue));
+        }
+    }
+
+    [Fact]
+    public void TheContinuePromptOffersARagCoinsAndAVideo()
+    {
+        using (var session = new Session(Session.Server("{}", GirlZones)))
+        {
+            StoreManager.IncrementCoins(5000);
+            StoreManager.GiveRag();
+            session.Do("tap");
+            session.Until(() => session.Game.gameState == Game.GameState.Continue);
+            var screen = session.Show();
+            Assert.Contains("text continueRagLabel: 1 rag", screen);
+            Assert.Contains("text continueCoinsLabel: 2250 coins", screen);
+            Assert.Contains("text continueVideoAdLabel: Video Ad", screen);
+            session.Do("click continueRagBtn");
+            Assert.Contains("state: Playing", session.Show());
+            Assert.Contains("text gameRagCountLabel: x0", session.Show());
+        }
+    }
+
+    [Fact]
+    public void TheMysteryBoxOpensPastItsDistanceAndWins()
+    {
+        using (var session = new Session(Session.Server("{\"IncentiveDistance\": 20, \"IncentivePrizeAfter\": 1}", Session.Zones())))
+        {
+            session.Do("tap");
+            Assert.Contains("text gameIncentiveLabel: Mystery Box in 20m", session.Show());
+            Assert.True(session.Until(() => session.Game.gameState == Game.GameState.Incentive));
+            Assert.Contains("text incentiveBottomLabel: Tap to open", session.Show());
+            session.Do("click incentiveBoxBtn", "wait 2");
+            var screen = session.Show();
+            Assert.Contains("text incentiveTopLabel: Congratulations!", screen);
+            Assert.Contains("text incentiveYouWonLabel: 25000 coins   50 gems", screen);
+            Assert.Contains("state: IncentiveDone", screen);
+            session.Do("tap");
+            Assert.Contains("state: Playing", session.Show());
+            Assert.True(Number(session.Show(), "gameCoinsLabel") >= 25000);
+        }
+    }
+
+    [Fact]
+    public void GameOverShowsTheRoundAndPlaysAgain()
+    {
+        using (var session = new Session(Session.Server("{}", Session.Zones(15, 1, 1, 15, 12, 1000))))
+        {
+            session.PlayToGameOver();
+            var screen = session.Show();
+            var distance = Regex.Match(screen, "text gameOverScoreValue: (\\d+ meters?)").Groups[1].Value;
+            Assert.NotEmpty(distance);
+            Assert.Contains("text gameOverHighScoreValue: " + distance, screen);
+            Assert.Contains("text gameOverTotalDistanceValue: " + distance, screen);
+            Assert.True(Number(screen, "gameOverCollectedValue") > 0);
+            Assert.True(Number(screen, "gameOverTotalCoinsValue") >= Number(screen, "gameOverCollectedValue"));
+            session.Do("click gameOverPlayAgainBtn", "wait 0.5");
+            Assert.Contains("state: Playing", session.Show());
         }
     }
 }

@@ -91,12 +91,15 @@ public sealed class Session : IDisposable
         return folder;
     }
 
-    /// <summary>One zone of each type, 16 rows of 16, each with the tiles given as row, column, tile.</summary>
+    /// <summary>
+    /// One zone of each type, 16 rows of 40, each with the tiles given as row, column, tile. The
+    /// zones are wide, so that an enemy reaches the character before the next zone moves it.
+    /// </summary>
     public static string Zones(params int[] tiles)
     {
         var zones = new[] { 1, 2, 10, 11, 12 }.Select(type =>
         {
-            var layout = Enumerable.Range(0, 16).Select(_ => new int[16]).ToArray();
+            var layout = Enumerable.Range(0, 16).Select(_ => new int[40]).ToArray();
             for (var i = 0; i < tiles.Length; i += 3) { layout[tiles[i]][tiles[i + 1]] = tiles[i + 2]; }
             return "{\"objectId\":\"z" + type + "\",\"zoneType\":" + type + ",\"layout\":[" + string.Join(",", layout.Select(r => "[" + string.Join(",", r) + "]")) + "]}";
         });
