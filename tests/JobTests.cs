@@ -180,4 +180,142 @@ public class JobTests
             Assert.Contains("state: Playing", session.Show());
         }
     }
+
+    /// <summary>A round played to game over, then the store opened from there.</summary>
+    static Session InStore(int coins = 0, int gems = 0)
+    {
+        var session = new Session(Session.Server("{}", GirlZones));
+        StoreManager.IncrementCoins(coins);
+        StoreManager.IncrementGems(gems);
+        session.PlayToGameOver();
+        session.Do("click gameOverStoreBtn");
+        return session;
+    }
+
+    [Fact]
+    public void TheStoreSellsARagForCoinsAndClosesToGameOver()
+    {
+        using (var session = InStore(coins: 5000))
+        {
+            var screen = session.Show();
+            Assert.Equal(10, Regex.Matches(screen, "button StoreItemButton\\(Clone\\)#").Count);
+            foreach (var price in new[] { "1500", "15000", "2500", "300", "100", "250", "600", "350", "450" })
+            {
+                Assert.Contains("/TextLabel: " + price + "\n", screen);
+            }
+            var coins = Number(screen, "storeCoinsLabel");
+            session.Do("click StoreItemButton(Clone)#4", "click action1Button");
+            Assert.Equal(coins - 1500, Number(session.Show(), "storeCoinsLabel"));
+            Assert.Contains("text storeRagLabel: x1", session.Show());
+            session.Do("click storeCloseBtn");
+            Assert.Contains("state: GameOver", session.Show());
+        }
+    }
+
+    [Fact]
+    public void BundlesListNineAndTheUnpaidMarketChangesNothing()
+    {
+        using (var session = InStore())
+        {
+            session.Do("click storeBuyBtn");
+            var screen = session.Show();
+            Assert.Equal(9, Regex.Matches(screen, "button iap\\(Clone\\)#").Count);
+            Assert.Contains("iap(Clone)#1/PriceLabel: (100000 coins) / $0.99", screen);
+            Assert.Contains("iap(Clone)#9/PriceLabel: (2000 gems) / $9.99", screen);
+            var coins = StoreManager.GetNumberOfCoins();
+            session.Do("click iap(Clone)#1");
+            Assert.Equal(coins, StoreManager.GetNumberOfCoins());
+            Assert.Contains("cancelled", session.Output);
+            session.Do("click iapDoneBtn");
+            Assert.Contains("state: Store", session.Show());
+            Assert.Contains("button storeBuyBtn", session.Show());
+        }
+    }
+
+    [Fact]
+    public void FreeGemsShowTheOfferwallOnceItsContentIsReady()
+    {
+        using (var session = InStore())
+        {
+            session.Do("click storeFreeBtn");
+            Assert.Contains("text titleLabel: Content not ready", session.Show());
+            session.Do("click cancelButton", "wait 3", "click storeFreeBtn");
+            Assert.Contains("offerwall", session.Output);
+            Assert.Contains("text titleLabel: If you completed any tasks for free coins/gems", session.Show());
+        }
+    }
+
+    [Fact]
+    public void AFirstLaunchGetsTwoGemsAndProgressOutlivesARestart()
+    {
+        using (var session = new Session(Session.Server("{}", Session.Zones(15, 1, 1, 15, 12, 1000))))
+        {
+            Assert.Equal(2, StoreManager.GetNumberOfGems());
+            session.PlayToGameOver();
+            StoreManager.GiveRag();
+            Storage.SetSelectedMount(PowerupType.PermanentMountPegasus);
+            var before = session.Show();
+            session.Restart();
+            session.PlayToGameOver();
+            var after = session.Show();
+            Assert.Equal(2, StoreManager.GetNumberOfGems());
+            Assert.Equal(1, StoreManager.GetNumberOfRags());
+            Assert.Equal(2, Storage.GetNumberOfRoundsPlayed());
+            Assert.Contains("character(character_pegasus)", after);
+            Assert.True(Number(after, "gameOverTotalCoinsValue") > Number(before, "gameOverTotalCoinsValue"));
+            Assert.True(Storage.GetTotalDistance() > Storage.GetHighScore());
+        }
+    }
+
+    [Fact]
+    public void APushIsHandedToTheAndroidHelper()
+    {
+        using (var session = new Session())
+        {
+            session.Do("push {\"alert\": \"hello\"}");
+            Assert.Contains("android: com.parse.ParseUnityHelper.handleParsePushNotificationReceived(com.unity3d.player.UnityPlayer.currentActivity, {\"alert\": \"hello\"})", session.Output);
+        }
+    }
+
+    [Fact]
+    public void AfterAVideoTheGameWaitsPausedForATap()
+    {
+        using (var session = new Session(Session.Server("{}", GirlZones)))
+        {
+            session.Do("tap");
+            session.Until(() => session.Game.gameState == Game.GameState.Continue);
+            session.Do("click continueVideoAdBtn", "wait 1");
+            var screen = session.Show();
+            Assert.Contains("state: Paused", screen);
+            Assert.Contains("text pausePausedText: Paused", screen);
+            Assert.Contains("text pauseTapToContinueText: Tap to continue", screen);
+            session.Do("tap");
+            Assert.Contains("state: Playing", session.Show());
+            Assert.True(session.Game.character.GetComponent<Character>().IsInvincible);
+        }
+    }
+
+    [Fact]
+    public void ALogGetsItsCapsABranchOutsideTheBandAndIsDestroyedWhole()
+    {
+        using (var session = new Session())
+        {
+            var parent = new GameObject("logs").transform;
+            var log = Log.Create(parent);
+            log.gameObject.SetWidth(10);
+            session.Do("wait 0.1");
+            var leftCap = Engine.Objects.Single(o => o.name == "leftCap(Clone)");
+            var rightCap = Engine.Objects.Single(o => o.name == "rightCap(Clone)");
+            Assert.Equal(log.gameObject.GetLeft(), leftCap.GetX(), 3);
+            Assert.Equal(log.gameObject.GetRight(), rightCap.GetX(), 3);
+            Assert.Equal(parent, leftCap.transform.parent);
+
+            log.GenerateBranch(-4, 4);
+            var branch = Engine.Objects.Single(o => o.name == "branch(Clone)");
+            Assert.True(Math.Abs(branch.GetX()) >= 4);
+
+            log.Destroy();
+            Assert.DoesNotContain(Engine.Objects, o => o.name.StartsWith("leftCap") || o.name.StartsWith("rightCap") || o.name.StartsWith("branch") || o.name.StartsWith("Log"));
+        }
+    }
 }
