@@ -1,0 +1,145 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The rules of the config, the continue prompt, the mystery box, game over and the character.</summary>
+public class GameRuleTests
+{
+    static readonly string GirlZones = Session.Zones(15, 2, 1000);
+
+    [Fact]
+    public void ConfigGettersFallBackToTheirDefaults()
+    {
+        using (var session = new Session(Directory.CreateTempSubdirectory().FullName))
+        {
+            Assert.Equal(1000, ParseManager.IncentiveDistance());
+            Assert.Equal("Mystery Box", ParseManager.IncentiveName());
+            Assert.False(ParseManager.AppIsLive());
+            Assert.Equal(250, ParseManager.PriceForMount("Dragon"));
+            Assert.Equal(0, ParseManager.PriceForMount("Bicycle"));
+        }
+        using (var session = new Session(Session.Server("{\"PricePerRag\": 1000}")))
+        {
+            Assert.Equal(300, ParseManager.PriceForMount("Dragon"));
+            Assert.Equal(1500, ParseManager.PriceToContinue());
+            Assert.Equal(650, ParseManager.CoinsPerGem());
+        }
+    }
+
+    [Fact]
+    public void TheConfigIsFetchedAtMostEveryThirtyMinutesAndAppIsFreeIsKeptFromTheFirst()
+    {
+        using (var session = new Session(Session.Server("{\"IncentiveName\": \"Crate\", \"AppIsFree\": false}")))
+        {
+            Parse.ParseClient.DataFolder = Session.Server("{\"IncentiveName\": \"Chest\", \"AppIsFree\": true}");
+            session.Restart();
+            Assert.Contains("text gameIncentiveLabel: Crate in", session.Show());
+            PlayerPrefs.SetFloat("LastConfigFetchTimeKey", (float)(TimeManager.SecondsSinceEpoch() - 31 * 60));
+            session.Restart();
+            Assert.Contains("text gameIncentiveLabel: Chest in", session.Show());
+            Assert.False(Storage.AppDownloadedFree());
+        }
+    }
+
+    [Fact]
+    public void InterstitialsFollowGameOverFromTheSecondRoundOfAFreeDownload()
+    {
+        foreach (var free in new[] { true, false })
+        {
+            using (var session = new Session(Session.Server("{\"AppIsFree\": " + free.ToString().ToLower() + "}", GirlZones)))
+            {
+                session.PlayToGameOver();
+                Assert.DoesNotContain("interstitial", session.Output);
+                session.Do("click gameOverPlayAgainBtn");
+                session.PlayToGameOver();
+                Assert.Equal(free, session.Output.Contains("interstitial"));
+            }
+        }
+    }
+
+    [Fact]
+    public void TheStoreButtonFlashesFromTheThirdRound()
+    {
+        using (var session = new Session(Session.Server("{}", GirlZones)))
+        {
+            var button = session.Game.gameOverStoreBtn;
+            for (var round = 1; round <= 3; round++)
+            {
+                if (round > 1) { session.Do("click gameOverPlayAgainBtn"); }
+                session.PlayToGameOver();
+                session.Do("wait 0.2");
+                Assert.Equal(round >= 3, button.GetAlpha() < 1f);
+            }
+        }
+    }
+
+    [Fact]
+    public void CoinAndVideoContinuesRunOutAfterTwoUsesEach()
+    {
+        using (var session = new Session(Session.Server("{}", GirlZones)))
+        {
+            StoreManager.IncrementCoins(10000);
+            session.Do("tap");
+            foreach (var option in new[] { "continueCoinsBtn", "continueCoinsBtn", "continueVideoAdBtn", "continueVideoAdBtn", null })
+            {
+                Assert.True(session.Until(() => session.Game.gameState != Game.GameState.Playing));
+                var screen = session.Show();
+                Assert.Equal(option == "continueCoinsBtn", screen.Contains("button continueCoinsBtn"));
+                if (option == null)
+                {
+                    Assert.Equal(Game.GameState.FadingToGameOver, session.Game.gameState);
+                    break;
+                }
+                var coins = Regex.Match(screen, "text gameCoinsLabel: (\\d+)").Groups[1].Value;
+                session.Do("click " + option, "tap");
+                Assert.Contains("state: Playing", session.Show());
+                if (option == "continueCoinsBtn")
+                {
+                    Assert.Contains("text gameCoinsLabel: " + (int.Parse(coins) - 2250), session.Show());
+                }
+            }
+        }
+    }
+
+    [Fact]
+    public void TheMysteryBoxLosesBeforeThePrizeAttempt()
+    {
+        using (var session = new Session(Session.Server("{\"IncentiveDistance\": 20, \"IncentivePrizeAfter\": 2}", Session.Zones())))
+        {
+            var gems = StoreManager.GetNumberOfGems();
+            session.Do("tap");
+            session.Until(() => session.Game.gameState == Game.GameState.Incentive);
+            session.Do("click incentiveBoxBtn", "wait 2");
+            Assert.Contains("text incentiveTopLabel: Better luck next time...", session.Show());
+            Assert.Equal(gems, StoreManager.GetNumberOfGems());
+        }
+    }
+
+    [Fact]
+    public void AnOrbsMountRunsOutAndOnlyAWingedMountLiftsInTheAir()
+    {
+        using (var session = new Session(Session.Server("{\"PowerupDuration\": 1}", Session.Zones())))
+        {
+            var character = session.Game.character;
+            session.Do("tap");
+            character.GetComponent<Character>().SetCharacterToRandomPowerUp();
+            session.Do("wait 0.5");
+            Assert.False(character.GetComponent<Character>().CharacterIsNormalOrRag());
+            session.Do("wait 0.6");
+            Assert.True(character.GetComponent<Character>().CharacterIsNormal());
+
+            foreach (var mount in new[] { PowerupType.PermanentMountUnicorn, PowerupType.PermanentMountDragon })
+            {
+                Storage.SetSelectedMount(mount);
+                character.GetComponent<Character>().SetCharacterToStartingState();
+                session.Do("tap", "wait 0.5");
+                var height = character.GetBottom();
+                session.Do("tap", "wait 0.1");
+                Assert.Equal(mount == PowerupType.PermanentMountDragon, character.GetBottom() > height);
+                session.Do("wait 2");
+            }
+        }
+    }
+}

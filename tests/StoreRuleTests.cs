@@ -1,0 +1,99 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The store's checks: funds, the rag cap, a running power-up, mounts and the gem conversion.</summary>
+public class StoreRuleTests
+{
+    static Session InStore(int coins = 0, int gems = 0, int rags = 0)
+    {
+        var session = new Session(Session.Server("{}", Session.Zones(15, 2, 1000)));
+        StoreManager.IncrementCoins(coins);
+        StoreManager.IncrementGems(gems);
+        for (var i = 0; i < rags; i++) { StoreManager.GiveRag(); }
+        session.PlayToGameOver();
+        session.Do("click gameOverStoreBtn");
+        return session;
+    }
+
+    [Fact]
+    public void ShortFundsOfferFreeOrBoughtGemsAndCoins()
+    {
+        using (var session = InStore())
+        {
+            session.Do("click StoreItemButton(Clone)#4");
+            var screen = session.Show();
+            Assert.Contains("text titleLabel: Not enough funds", screen);
+            Assert.Contains("text action1ButtonLabel: Free gems/coins", screen);
+            Assert.Contains("text action2ButtonLabel: Buy gems/coins", screen);
+            session.Do("click action2Button");
+            Assert.Contains("button iapDoneBtn", session.Show());
+        }
+    }
+
+    [Fact]
+    public void NoMoreThanNineRags()
+    {
+        using (var session = InStore(coins: 100000, rags: 9))
+        {
+            session.Do("click StoreItemButton(Clone)#4");
+            Assert.Contains("text messageLabel: You have the maxmimum of 9 rag already.", session.Show());
+            Assert.DoesNotContain("button action1Button", session.Show());
+        }
+    }
+
+    [Fact]
+    public void AnExpiringPowerupRunsForAnHourAndIsOfferedAgainWhenItHasRunOut()
+    {
+        using (var session = InStore(coins: 20000))
+        {
+            var coins = StoreManager.GetNumberOfCoins();
+            session.Do("click StoreItemButton(Clone)#2", "click action1Button", "wait 1");
+            Assert.Contains("text storeCoinsLabel: " + (coins - 15000) + "\n", session.Show());
+            Assert.Matches("StoreItemButton\\(Clone\\)#2/TextLabel: (59:5\\d|60:00)", session.Show());
+            session.Do("click StoreItemButton(Clone)#2");
+            Assert.Contains("text cancelButtonLabel: Dismiss", session.Show());
+            Assert.DoesNotContain("button action1Button", session.Show());
+
+            session.Do("click cancelButton");
+            PlayerPrefs.SetString("PowerupExpiryTimeKeyMountSpeed", (TimeManager.SecondsSinceEpoch() - 1).ToString());
+            session.Do("wait 0.1");
+            Assert.Equal(0, Storage.SecondsRemainingForPowerupType(PowerupType.MountSpeed));
+            Assert.Contains("StoreItemButton(Clone)#2/TextLabel: 15000", session.Show());
+        }
+    }
+
+    [Fact]
+    public void AMountIsUnlockedWithGemsSelectedForTheNextRoundAndDeselected()
+    {
+        using (var session = InStore(gems: 1000))
+        {
+            session.Do("click StoreItemButton(Clone)#6", "click cancelButton");
+            Assert.Equal(1002, StoreManager.GetNumberOfGems());
+            session.Do("click StoreItemButton(Clone)#5", "click action1Button");
+            Assert.Equal(702, StoreManager.GetNumberOfGems());
+            Assert.Contains("character(character_dragon)", session.Show());
+            session.Do("click storeCloseBtn", "click gameOverPlayAgainBtn", "wait 0.5");
+            Assert.Contains("state: Playing", session.Show());
+            Assert.Contains("character(character_dragon)", session.Show());
+
+            session.PlayToGameOver();
+            session.Do("click gameOverStoreBtn", "click StoreItemButton(Clone)#5");
+            Assert.Equal(PowerupType.ConvertGemToCoins, Storage.GetSelectedMount());
+            Assert.Contains("character(character_normal)", session.Show());
+            Assert.Equal(702, StoreManager.GetNumberOfGems());
+        }
+    }
+
+    [Fact]
+    public void AGemConvertsToCoins()
+    {
+        using (var session = InStore())
+        {
+            var coins = StoreManager.GetNumberOfCoins();
+            session.Do("click StoreItemButton(Clone)#1", "click action1Button");
+            Assert.Contains("text storeGemsLabel: 1", session.Show());
+            Assert.Contains("text storeCoinsLabel: " + (coins + 650), session.Show());
+        }
+    }
+}
