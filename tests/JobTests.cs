@@ -102,7 +102,11 @@ public class JobTests
             session.Do("wait 0.1");
             Assert.False(game.character.GetComponent<Character>().CharacterIsNormalOrRag());
 
-            session.Do("wait 4");
+            // A coin that is taken flies off to the counter, and is gone once there.
+            GameObject coin = null;
+            Assert.True(session.Until(() => (coin = Engine.Objects.FirstOrDefault(o => o.name == "Coin(Clone)" && o.GetComponent<Collectable>().Moving)) != null, 4));
+            Assert.True(session.Until(() => !coin, 1));
+            session.Do("wait 1");
             Assert.True(Number(session.Show(), "gameCoinsLabel") >= 2);
             Assert.True(StoreManager.GetNumberOfGems() > gems);
         }
@@ -253,12 +257,13 @@ public class JobTests
             Assert.Equal(2, StoreManager.GetNumberOfGems());
             session.PlayToGameOver();
             StoreManager.GiveRag();
+            StoreManager.DecrementGems(2);
             Storage.SetSelectedMount(PowerupType.PermanentMountPegasus);
             var before = session.Show();
             session.Restart();
             session.PlayToGameOver();
             var after = session.Show();
-            Assert.Equal(2, StoreManager.GetNumberOfGems());
+            Assert.Equal(0, StoreManager.GetNumberOfGems());
             Assert.Equal(1, StoreManager.GetNumberOfRags());
             Assert.Equal(2, Storage.GetNumberOfRoundsPlayed());
             Assert.Contains("character(character_pegasus)", after);

@@ -90,6 +90,8 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Set(Current.Strings, key, value); }
         public static bool HasKey(string key) { return Current.Ints.ContainsKey(key) || Current.Floats.ContainsKey(key) || Current.Strings.ContainsKey(key); }
 
+        internal static void Forget() { store = null; }
+
         public static void DeleteKey(string key)
         {
             Current.Ints.Remove(key);
@@ -180,9 +182,13 @@ namespace UnityEngine
 
         public static IReadOnlyList<GameObject> Objects { get { return objects; } }
 
-        /// <summary>Destroys the scene and sets the clock back, so that a new scene can be built.</summary>
+        /// <summary>
+        /// Destroys the scene, sets the clock back and forgets the settings read, as a new start of
+        /// the program would, so that a new scene can be built.
+        /// </summary>
         public static void Reset()
         {
+            PlayerPrefs.Forget();
             objects.ToList().ForEach(Object.Destroy);
             waitingForAwake.Clear();
             coroutines.Clear();
