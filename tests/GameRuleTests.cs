@@ -7,8 +7,6 @@ using Xunit;
 /// <summary>The rules of the config, the continue prompt, the mystery box, game over and the character.</summary>
 public class GameRuleTests
 {
-    static readonly string GirlZones = Session.Zones(15, 2, 1000);
-
     [Fact]
     public void ConfigGettersFallBackToTheirDefaults()
     {
@@ -48,7 +46,7 @@ public class GameRuleTests
     {
         foreach (var free in new[] { true, false })
         {
-            using (var session = new Session(Session.Server("{\"AppIsFree\": " + free.ToString().ToLower() + "}", GirlZones)))
+            using (var session = new Session(Session.Server("{\"AppIsFree\": " + free.ToString().ToLower() + "}", Session.GirlZones)))
             {
                 session.PlayToGameOver();
                 Assert.DoesNotContain("interstitial", session.Output);
@@ -62,7 +60,7 @@ public class GameRuleTests
     [Fact]
     public void TheStoreButtonFlashesFromTheThirdRound()
     {
-        using (var session = new Session(Session.Server("{}", GirlZones)))
+        using (var session = new Session(Session.Server("{}", Session.GirlZones)))
         {
             var button = session.Game.gameOverStoreBtn;
             for (var round = 1; round <= 3; round++)
@@ -78,7 +76,7 @@ public class GameRuleTests
     [Fact]
     public void CoinAndVideoContinuesRunOutAfterTwoUsesEach()
     {
-        using (var session = new Session(Session.Server("{}", GirlZones)))
+        using (var session = new Session(Session.Server("{}", Session.GirlZones)))
         {
             StoreManager.IncrementCoins(10000);
             session.Do("tap");

@@ -8,9 +8,6 @@ using Xunit;
 /// <summary>One short test for each job in shared/JOBS.md, as a person plays it.</summary>
 public class JobTests
 {
-    /// <summary>A server whose zones each hold a girl on the ground, so a run soon ends.</summary>
-    static readonly string GirlZones = Session.Zones(15, 2, 1000);
-
     static int Number(string screen, string name)
     {
         return int.Parse(Regex.Match(screen, "text " + Regex.Escape(name) + ": x?(\\d+)").Groups[1].Value);
@@ -66,7 +63,7 @@ public class JobTests
     [Fact]
     public void TheCharacterJumpsOverAnEnemyOnTheGround()
     {
-        using (var session = new Session(Session.Server("{}", GirlZones)))
+        using (var session = new Session(Session.Server("{}", Session.GirlZones)))
         {
             var character = session.Game.character;
             var girl = session.Game.girl;
@@ -115,7 +112,7 @@ public class JobTests
     [Fact]
     public void AnEnemyDropsAMountThenEndsTheRun()
     {
-        using (var session = new Session(Session.Server("{}", GirlZones)))
+        using (var session = new Session(Session.Server("{}", Session.GirlZones)))
         {
             Storage.SetSelectedMount(PowerupType.PermanentMountUnicorn);
             session.Restart();
@@ -131,12 +128,11 @@ public class JobTests
     [Fact]
     public void TheContinuePromptOffersARagCoinsAndAVideo()
     {
-        using (var session = new Session(Session.Server("{}", GirlZones)))
+        using (var session = new Session(Session.Server("{}", Session.GirlZones)))
         {
             StoreManager.IncrementCoins(5000);
             StoreManager.GiveRag();
-            session.Do("tap");
-            session.Until(() => session.Game.gameState == Game.GameState.Continue);
+            session.PlayToContinue();
             var screen = session.Show();
             Assert.Contains("text continueRagLabel: 1 rag", screen);
             Assert.Contains("text continueCoinsLabel: 2250 coins", screen);
@@ -185,21 +181,10 @@ public class JobTests
         }
     }
 
-    /// <summary>A round played to game over, then the store opened from there.</summary>
-    static Session InStore(int coins = 0, int gems = 0)
-    {
-        var session = new Session(Session.Server("{}", GirlZones));
-        StoreManager.IncrementCoins(coins);
-        StoreManager.IncrementGems(gems);
-        session.PlayToGameOver();
-        session.Do("click gameOverStoreBtn");
-        return session;
-    }
-
     [Fact]
     public void TheStoreSellsARagForCoinsAndClosesToGameOver()
     {
-        using (var session = InStore(coins: 5000))
+        using (var session = Session.InStore(coins: 5000))
         {
             var screen = session.Show();
             Assert.Equal(10, Regex.Matches(screen, "button StoreItemButton\\(Clone\\)#").Count);
@@ -219,7 +204,7 @@ public class JobTests
     [Fact]
     public void BundlesListNineAndTheUnpaidMarketChangesNothing()
     {
-        using (var session = InStore())
+        using (var session = Session.InStore())
         {
             session.Do("click storeBuyBtn");
             var screen = session.Show();
@@ -239,7 +224,7 @@ public class JobTests
     [Fact]
     public void FreeGemsShowTheOfferwallOnceItsContentIsReady()
     {
-        using (var session = InStore())
+        using (var session = Session.InStore())
         {
             session.Do("click storeFreeBtn");
             Assert.Contains("text titleLabel: Content not ready", session.Show());
@@ -285,10 +270,9 @@ public class JobTests
     [Fact]
     public void AfterAVideoTheGameWaitsPausedForATap()
     {
-        using (var session = new Session(Session.Server("{}", GirlZones)))
+        using (var session = new Session(Session.Server("{}", Session.GirlZones)))
         {
-            session.Do("tap");
-            session.Until(() => session.Game.gameState == Game.GameState.Continue);
+            session.PlayToContinue();
             session.Do("click continueVideoAdBtn", "wait 1");
             var screen = session.Show();
             Assert.Contains("state: Paused", screen);

@@ -52,13 +52,31 @@ public sealed class Session : IDisposable
         return condition();
     }
 
-    /// <summary>Starts a round, runs into what ends it, and declines to continue.</summary>
-    public void PlayToGameOver()
+    /// <summary>Starts a round and runs into what ends it.</summary>
+    public void PlayToContinue()
     {
         Do("tap");
         Until(() => Game.gameState == Game.GameState.Continue || Game.gameState == Game.GameState.FadingToGameOver);
+    }
+
+    /// <summary>Starts a round, runs into what ends it, and declines to continue.</summary>
+    public void PlayToGameOver()
+    {
+        PlayToContinue();
         if (Game.gameState == Game.GameState.Continue) { Do("click continueNoThanksBtn"); }
         Until(() => Game.gameState == Game.GameState.GameOver, 2);
+    }
+
+    /// <summary>A round on zones that each hold a girl, played to game over, then the store opened.</summary>
+    public static Session InStore(int coins = 0, int gems = 0, int rags = 0)
+    {
+        var session = new Session(Server("{}", GirlZones));
+        StoreManager.IncrementCoins(coins);
+        StoreManager.IncrementGems(gems);
+        for (var i = 0; i < rags; i++) { StoreManager.GiveRag(); }
+        session.PlayToGameOver();
+        session.Do("click gameOverStoreBtn");
+        return session;
     }
 
     /// <summary>Quits and starts the program again on the same device.</summary>
@@ -90,6 +108,9 @@ public sealed class Session : IDisposable
         File.WriteAllText(Path.Combine(folder, "Zone.json"), zones ?? File.ReadAllText(Path.Combine(shipped, "Zone.json")));
         return folder;
     }
+
+    /// <summary>Zones that each hold a girl on the ground near their start, so that a run soon ends.</summary>
+    public static readonly string GirlZones = Zones(15, 2, 1000);
 
     /// <summary>
     /// One zone of each type, 16 rows of 40, each with the tiles given as row, column, tile. The

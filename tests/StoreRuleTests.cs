@@ -5,21 +5,10 @@ using Xunit;
 /// <summary>The store's checks: funds, the rag cap, a running power-up, mounts and the gem conversion.</summary>
 public class StoreRuleTests
 {
-    static Session InStore(int coins = 0, int gems = 0, int rags = 0)
-    {
-        var session = new Session(Session.Server("{}", Session.Zones(15, 2, 1000)));
-        StoreManager.IncrementCoins(coins);
-        StoreManager.IncrementGems(gems);
-        for (var i = 0; i < rags; i++) { StoreManager.GiveRag(); }
-        session.PlayToGameOver();
-        session.Do("click gameOverStoreBtn");
-        return session;
-    }
-
     [Fact]
     public void ShortFundsOfferFreeOrBoughtGemsAndCoins()
     {
-        using (var session = InStore())
+        using (var session = Session.InStore())
         {
             session.Do("click StoreItemButton(Clone)#4");
             var screen = session.Show();
@@ -34,7 +23,7 @@ public class StoreRuleTests
     [Fact]
     public void NoMoreThanNineRags()
     {
-        using (var session = InStore(coins: 100000, rags: 9))
+        using (var session = Session.InStore(coins: 100000, rags: 9))
         {
             session.Do("click StoreItemButton(Clone)#4");
             Assert.Contains("text messageLabel: You have the maxmimum of 9 rag already.", session.Show());
@@ -45,7 +34,7 @@ public class StoreRuleTests
     [Fact]
     public void AnExpiringPowerupRunsForAnHourAndIsOfferedAgainWhenItHasRunOut()
     {
-        using (var session = InStore(coins: 20000))
+        using (var session = Session.InStore(coins: 20000))
         {
             var coins = StoreManager.GetNumberOfCoins();
             session.Do("click StoreItemButton(Clone)#2", "click action1Button", "wait 1");
@@ -66,7 +55,7 @@ public class StoreRuleTests
     [Fact]
     public void AMountIsUnlockedWithGemsSelectedForTheNextRoundAndDeselected()
     {
-        using (var session = InStore(gems: 1000))
+        using (var session = Session.InStore(gems: 1000))
         {
             session.Do("click StoreItemButton(Clone)#6", "click cancelButton");
             Assert.Equal(1002, StoreManager.GetNumberOfGems());
@@ -88,7 +77,7 @@ public class StoreRuleTests
     [Fact]
     public void AGemConvertsToCoins()
     {
-        using (var session = InStore())
+        using (var session = Session.InStore())
         {
             var coins = StoreManager.GetNumberOfCoins();
             session.Do("click StoreItemButton(Clone)#1", "click action1Button");
