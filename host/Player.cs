@@ -51,7 +51,8 @@ public class Player
     /// <summary>Clicks the named button when it can be seen, then plays one frame.</summary>
     public bool Click(string name)
     {
-        var button = Visible().FirstOrDefault(o => o.GetComponent<Button>() != null && ScreenName(o) == name);
+        var visible = Visible().ToList();
+        var button = visible.FirstOrDefault(o => o.GetComponent<Button>() != null && ScreenName(o, visible) == name);
         if (button == null)
         {
             Console.WriteLine("error: no button '" + name + "' on the screen");
@@ -69,11 +70,11 @@ public class Player
         var visible = Visible().ToList();
         foreach (var o in visible.Where(o => o.GetComponent<Text>() != null && !string.IsNullOrEmpty(o.GetComponent<Text>().text)))
         {
-            screen.Append("text " + ScreenName(o) + ": " + o.GetComponent<Text>().text.Replace("\n", " / ") + "\n");
+            screen.Append("text " + ScreenName(o, visible) + ": " + o.GetComponent<Text>().text.Replace("\n", " / ") + "\n");
         }
         foreach (var o in visible.Where(o => o.GetComponent<Button>() != null))
         {
-            screen.Append("button " + ScreenName(o) + " [" + o.GetComponent<Image>().sprite.name + "]\n");
+            screen.Append("button " + ScreenName(o, visible) + " [" + o.GetComponent<Image>().sprite.name + "]\n");
         }
         var camera = Camera.main;
         var world = visible.Where(o => o.GetComponent<SpriteRenderer>() != null && o.GetRight() > camera.MinX() && o.GetLeft() < camera.MaxX())
@@ -107,13 +108,13 @@ public class Player
     /// it when that tells them apart ("StoreItemButton(Clone)#4/TextLabel"), else its place among
     /// them ("StoreItemButton(Clone)#4").
     /// </summary>
-    static string ScreenName(GameObject o)
+    static string ScreenName(GameObject o, List<GameObject> visible)
     {
-        var same = Visible().Where(v => v.name == o.name).ToList();
+        var same = visible.Where(v => v.name == o.name).ToList();
         if (same.Count == 1) { return o.name; }
         if (o.transform.parent != null && same.Select(v => v.transform.parent).Distinct().Count() == same.Count)
         {
-            return ScreenName(o.transform.parent.gameObject) + "/" + o.name;
+            return ScreenName(o.transform.parent.gameObject, visible) + "/" + o.name;
         }
         return o.name + "#" + (same.IndexOf(o) + 1);
     }

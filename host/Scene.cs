@@ -73,12 +73,7 @@ public static class Scene
         if (name.EndsWith("Sound")) { return new GameObject(name, typeof(AudioSource)); }
         // The platforms are named in Game but used nowhere.
         if (name.EndsWith("Platform")) { return new GameObject(name); }
-        if (name == "canvas")
-        {
-            var canvas = Ui(name, null, typeof(Canvas));
-            canvas.transform.localScale = Vector3.one;
-            return canvas;
-        }
+        if (name == "canvas") { return Ui(name, null, Vector2.zero, typeof(Canvas)); }
         if (name.EndsWith("Panel")) { return Ui(name, objects["canvas"], ScreenSize, typeof(Image)); }
         // The parent is the container whose group the name begins with, the longest such group:
         // "gameOverScoreValue" goes under gameOverPanel, "gameCoinsLabel" under the canvas.
@@ -132,8 +127,6 @@ public static class Scene
         go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(name);
         return go;
     }
-
-    static GameObject Ui(string name, GameObject parent, params Type[] types) { return Ui(name, parent, Vector2.zero, types); }
 
     static GameObject Ui(string name, GameObject parent, Vector2 size, params Type[] types)
     {
