@@ -22,8 +22,6 @@ public class Character : MonoBehaviour {
     }
 
     Form form = Form.Normal;
-    // The mount ridden in the Mount form.
-    PowerupType mount;
 
     float verticalSpeed;
     bool onGround = true;
@@ -62,15 +60,10 @@ public class Character : MonoBehaviour {
     }
 
     /// <summary>
-    /// The control state zones list in their control field: 0 while running and jumping, 1 while
-    /// flying on a winged mount.
+    /// The control state zones list in their control field: 0 in normal or rag form, 1 on a mount.
     /// </summary>
     public int CharacterControlState() {
-        return IsOnWingedMount() ? 1 : 0;
-    }
-
-    bool IsOnWingedMount() {
-        return form == Form.Mount && (mount == PowerupType.PermanentMountDragon || mount == PowerupType.PermanentMountPegasus);
+        return CharacterIsNormalOrRag() ? 0 : 1;
     }
 
     public void SetCharacterToNormal() {
@@ -93,7 +86,6 @@ public class Character : MonoBehaviour {
     }
 
     void SetCharacterToMount(PowerupType type) {
-        mount = type;
         SetForm(Form.Mount, Powerup.TitleForType(type).ToLower());
     }
 
@@ -140,14 +132,14 @@ public class Character : MonoBehaviour {
     }
 
     /// <summary>
-    /// A tap jumps from the ground; on a winged mount a tap in the air lifts it again.
+    /// A tap jumps from the ground, in every form.
     /// </summary>
     public void HandleTouchPlaying() {
         if (!Input.GetMouseButtonDown(0)) {
             return;
         }
 
-        if (onGround || IsOnWingedMount()) {
+        if (onGround) {
             verticalSpeed = JumpSpeedFactor * Camera.main.GetHeight();
             onGround = false;
         }
@@ -166,10 +158,6 @@ public class Character : MonoBehaviour {
                 gameObject.SetBottom(GroundY);
                 verticalSpeed = 0;
                 onGround = true;
-            } else if (gameObject.GetTop() > Camera.main.MaxY()) {
-                // Repeated lifts on a winged mount would otherwise fly off the top of the screen.
-                gameObject.SetTop(Camera.main.MaxY());
-                verticalSpeed = Mathf.Min(verticalSpeed, 0);
             }
         }
 

@@ -26,7 +26,7 @@ public class CollisionDetector : MonoBehaviour {
         // loop runs over it.
         foreach (var collider in FindObjectsOfType<Collider2D>()) {
             var other = collider.gameObject;
-            if (other != gameObject && collider.enabled && other.activeInHierarchy && gameObject.IntersectsObject(other)) {
+            if (other != gameObject && collider.enabled && gameObject.IntersectsObject(other)) {
                 OnTriggerEnter(other);
             }
         }
@@ -34,19 +34,12 @@ public class CollisionDetector : MonoBehaviour {
 }
 
 /// <summary>
-/// Classifies an object by its name. Prefab clones carry a "(Clone)" suffix, which is ignored, and
-/// case is ignored, so "Coin(Clone)" is a coin and "girl" matches "Girl".
+/// Classifies an object by its name. Prefab clones carry a "(Clone)" suffix, which is ignored, so
+/// "Coin(Clone)" is a coin.
 /// </summary>
 public static class CollisionDetectorNameExtensions {
     static bool NameIsOneOf(this string self, params string[] names) {
-        var name = self.Replace("(Clone)", string.Empty).Trim();
-        foreach (var n in names) {
-            if (string.Equals(name, n, StringComparison.OrdinalIgnoreCase)) {
-                return true;
-            }
-        }
-
-        return false;
+        return Array.IndexOf(names, self.Replace("(Clone)", string.Empty)) >= 0;
     }
 
     public static bool NameIsEnemy(this string self) {

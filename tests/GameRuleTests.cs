@@ -34,7 +34,8 @@ public class GameRuleTests
             Parse.ParseClient.DataFolder = Session.Server("{\"IncentiveName\": \"Chest\", \"AppIsFree\": true}");
             session.Restart();
             Assert.Contains("text gameIncentiveLabel: Crate in", session.Show());
-            PlayerPrefs.SetFloat("LastConfigFetchTimeKey", (float)(TimeManager.SecondsSinceEpoch() - 31 * 60));
+            // A float keeps the time to about a minute.
+            PlayerPrefs.SetFloat("LastConfigFetchTimeKey", (float)(TimeManager.SecondsSinceEpoch() - 32 * 60));
             session.Restart();
             Assert.Contains("text gameIncentiveLabel: Chest in", session.Show());
             Assert.False(Storage.AppDownloadedFree());
@@ -116,7 +117,7 @@ public class GameRuleTests
     }
 
     [Fact]
-    public void AnOrbsMountRunsOutAndOnlyAWingedMountLiftsInTheAir()
+    public void AnOrbsMountRunsOutAfterItsDuration()
     {
         using (var session = new Session(Session.Server("{\"PowerupDuration\": 1}", Session.Zones())))
         {
@@ -127,17 +128,6 @@ public class GameRuleTests
             Assert.False(character.GetComponent<Character>().CharacterIsNormalOrRag());
             session.Do("wait 0.6");
             Assert.True(character.GetComponent<Character>().CharacterIsNormal());
-
-            foreach (var mount in new[] { PowerupType.PermanentMountUnicorn, PowerupType.PermanentMountDragon })
-            {
-                Storage.SetSelectedMount(mount);
-                character.GetComponent<Character>().SetCharacterToStartingState();
-                session.Do("tap", "wait 0.5");
-                var height = character.GetBottom();
-                session.Do("tap", "wait 0.1");
-                Assert.Equal(mount == PowerupType.PermanentMountDragon, character.GetBottom() > height);
-                session.Do("wait 2");
-            }
         }
     }
 }

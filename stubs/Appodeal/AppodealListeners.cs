@@ -1,11 +1,9 @@
 // Stand-in for the Appodeal ads library (AppodealAds.Unity.Common): ad services are not rebuilt;
-// these are the library's video callback interfaces, with the methods the project implements.
+// these are the library's video callback interfaces, with the methods that the stand-in invokes.
 namespace AppodealAds.Unity.Common
 {
     public interface INonSkippableVideoAdListener
     {
-        void onNonSkippableVideoLoaded();
-        void onNonSkippableVideoFailedToLoad();
         void onNonSkippableVideoShown();
         void onNonSkippableVideoFinished();
         void onNonSkippableVideoClosed();
@@ -13,10 +11,5 @@ namespace AppodealAds.Unity.Common
 
     public interface IRewardedVideoAdListener
     {
-        void onRewardedVideoLoaded();
-        void onRewardedVideoFailedToLoad();
-        void onRewardedVideoShown();
-        void onRewardedVideoFinished(int amount, string name);
-        void onRewardedVideoClosed();
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Soomla store library's purchase types: paying with a virtual item is done for
-// real; the market (billing) is not reached and answers unpaid unless a test sets MarketPays.
-using System.Collections.Generic;
+// real; the market (billing) is not reached and answers unpaid.
 using UnityEngine;
 
 namespace Soomla.Store
@@ -13,9 +12,6 @@ namespace Soomla.Store
     /// <summary>Price paid in another item of the store, e.g. a rag for coins.</summary>
     public class PurchaseWithVirtualItem : PurchaseType
     {
-        /// <summary>Reported when the balance is short; the real library throws instead.</summary>
-        private const int InsufficientFundsErrorCode = 1;
-
         public string TargetItemId;
         public int Amount;
 
@@ -28,12 +24,7 @@ namespace Soomla.Store
         internal override void Buy(PurchasableVirtualItem item, string payload)
         {
             StoreEvents.OnItemPurchaseStarted(item);
-            VirtualItem target = StoreInfo.GetItemByItemId(TargetItemId);
-            if (target.GetBalance() < Amount) {
-                StoreEvents.OnUnexpectedStoreError(InsufficientFundsErrorCode);
-                return;
-            }
-            target.Take(Amount);
+            StoreInfo.GetItemByItemId(TargetItemId).Take(Amount);
             item.Give(1);
             StoreEvents.OnItemPurchased(item, payload);
         }
@@ -57,9 +48,6 @@ namespace Soomla.Store
     /// <summary>Price paid through the market (billing), which this stand-in does not reach.</summary>
     public class PurchaseWithMarket : PurchaseType
     {
-        /// <summary>Test knob: when true the market pays and the item is given. False by default.</summary>
-        public static bool MarketPays;
-
         public MarketItem MarketItem;
 
         public PurchaseWithMarket(string productId, double price)
@@ -70,14 +58,8 @@ namespace Soomla.Store
         internal override void Buy(PurchasableVirtualItem item, string payload)
         {
             StoreEvents.OnItemPurchaseStarted(item);
-            if (!MarketPays) {
-                Debug.Log("market: purchase of " + MarketItem.ProductId + " cancelled (billing stand-in answers unpaid)");
-                StoreEvents.OnMarketPurchaseCancelled(item);
-                return;
-            }
-            Debug.Log("market: purchase of " + MarketItem.ProductId + " paid (billing stand-in set to pay)");
-            item.Give(1);
-            StoreEvents.OnMarketPurchase(item, payload, new Dictionary<string, string>());
+            Debug.Log("market: purchase of " + MarketItem.ProductId + " cancelled (billing stand-in answers unpaid)");
+            StoreEvents.OnMarketPurchaseCancelled(item);
         }
     }
 }

@@ -16,10 +16,7 @@ namespace TapjoyUnity
         {
             IsConnected = true;
             Debug.Log("Tapjoy: connected");
-            if (OnConnectSuccess != null)
-            {
-                OnConnectSuccess();
-            }
+            OnConnectSuccess();
         }
     }
 
@@ -45,14 +42,8 @@ namespace TapjoyUnity
             return new TJPlacement(eventName);
         }
 
-        /// <summary>As in the library, a request before connecting gets no content.</summary>
         public void RequestContent()
         {
-            if (!Tapjoy.IsConnected)
-            {
-                Debug.LogWarning("Tapjoy: " + name + " requested before connecting");
-                return;
-            }
             requested = true;
             requestTime = Time.time;
         }
@@ -63,21 +54,14 @@ namespace TapjoyUnity
         }
 
         /// <summary>
-        /// Shows nothing when the content is not ready. Showing uses the content up, so the
-        /// placement must be requested again before its next show.
+        /// Showing uses the content up, so the placement must be requested again before its next
+        /// show.
         /// </summary>
         public void ShowContent()
         {
-            if (!IsContentReady())
-            {
-                return;
-            }
             requested = false;
             Debug.Log("Tapjoy: offerwall " + name + " shown");
-            if (OnContentDismiss != null)
-            {
-                OnContentDismiss(this);
-            }
+            OnContentDismiss(this);
         }
     }
 }

@@ -78,9 +78,8 @@ namespace UnityEngine
     {
         static Camera mainCamera;
 
-        public bool orthographic = true;
         public float orthographicSize = 5;
-        public Rect pixelRect { get; set; } = new Rect(0, 0, 1920, 1080);
+        public Rect pixelRect { get; set; }
         public float aspect { get { return pixelRect.width / pixelRect.height; } }
 
         /// <summary>The camera on the object tagged "MainCamera".</summary>
@@ -145,8 +144,6 @@ namespace UnityEngine.UI
 
     public sealed class ScrollRect : Behaviour
     {
-        public RectTransform content;
-        public RectTransform viewport;
         public float horizontalNormalizedPosition;
     }
 }

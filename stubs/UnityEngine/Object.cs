@@ -27,7 +27,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) { return !(a == b); }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && !this; }
         public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
-        public override string ToString() { return name; }
 
         public static Object Instantiate(Object original) { return Engine.Instantiate(original); }
         public static void DontDestroyOnLoad(Object target) { }
@@ -74,7 +73,6 @@ namespace UnityEngine
             foreach (var type in types.Where(t => t != typeof(RectTransform))) { AddComponent(type); }
         }
 
-        public bool activeSelf { get { return active; } }
         public bool activeInHierarchy { get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
         public void SetActive(bool value) { active = value; }
 
@@ -135,8 +133,6 @@ namespace UnityEngine
             set { localPosition = parentTransform == null ? value : Vector3.Divide(value - parentTransform.position, parentTransform.lossyScale); }
         }
 
-        public void SetParent(Transform newParent) { SetParent(newParent, true); }
-
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             var worldPosition = position;
@@ -153,10 +149,8 @@ namespace UnityEngine
 
         public void Rotate(Vector3 eulers) { eulerAngles += eulers; }
 
-        public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public Transform FindChild(string childName) { return children.FirstOrDefault(c => c.name == childName); }
-        public Transform Find(string childName) { return FindChild(childName); }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
     }
 

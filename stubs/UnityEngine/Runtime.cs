@@ -130,7 +130,7 @@ namespace UnityEngine
         }
     }
 
-    public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
+    public enum AndroidActivityIndicatorStyle { Large }
 
     /// <summary>The device's activity indicator: nothing visible.</summary>
     public static class Handheld
