@@ -51,7 +51,7 @@ public class Player
     /// <summary>Clicks the named button when it can be seen, then plays one frame.</summary>
     public bool Click(string name)
     {
-        var visible = Visible().ToList();
+        var visible = Visible();
         var button = visible.FirstOrDefault(o => o.GetComponent<Button>() != null && ScreenName(o, visible) == name);
         if (button == null)
         {
@@ -67,7 +67,7 @@ public class Player
     public string Show()
     {
         var screen = new StringBuilder("state: " + Game.gameState + "\n");
-        var visible = Visible().ToList();
+        var visible = Visible();
         foreach (var o in visible.Where(o => o.GetComponent<Text>() != null && !string.IsNullOrEmpty(o.GetComponent<Text>().text)))
         {
             screen.Append("text " + ScreenName(o, visible) + ": " + o.GetComponent<Text>().text.Replace("\n", " / ") + "\n");
@@ -85,11 +85,22 @@ public class Player
     }
 
     /// <summary>
-    /// Objects that a person sees: active, and neither they nor a panel above them faded out.
+    /// Objects that a person sees: active, neither they nor a panel above them faded out, and not
+    /// covered: under the canvas what is drawn later lies above, and a shown panel covers all that
+    /// is drawn before it.
     /// </summary>
-    static IEnumerable<GameObject> Visible()
+    List<GameObject> Visible()
     {
-        return Engine.Objects.Where(o => o.activeInHierarchy && Shown(o.transform));
+        var shown = Engine.Objects.Where(o => o.activeInHierarchy && Shown(o.transform)).ToList();
+        var layers = Game.canvas.transform.Cast<Transform>().ToList();
+        var top = layers.FindLastIndex(t => t.name.EndsWith("Panel") && shown.Contains(t.gameObject));
+        return shown.Where(o => { var i = layers.IndexOf(Layer(o.transform)); return i < 0 || i >= top; }).ToList();
+    }
+
+    /// <summary>The canvas's child that holds the object, or the object's root outside the canvas.</summary>
+    Transform Layer(Transform t)
+    {
+        return t.parent == null || t.parent == Game.canvas.transform ? t : Layer(t.parent);
     }
 
     static bool Shown(Transform t)

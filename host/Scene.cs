@@ -47,8 +47,8 @@ public static class Scene
         var fields = typeof(Game).GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => f.FieldType == typeof(GameObject)).ToList();
         var objects = new Dictionary<string, GameObject>();
         // Containers first, so that each interface object finds its parent: the canvas, the panels,
-        // then the scroll views and their viewports.
-        foreach (var field in fields.OrderBy(f => f.Name == "canvas" ? 0 : f.Name.EndsWith("Panel") ? 1 : f.Name.EndsWith("ScrollView") ? 2 : f.Name.EndsWith("ViewPort") ? 3 : 4))
+        // then the scroll views and their viewports. The alert panel comes last, drawn above all.
+        foreach (var field in fields.OrderBy(f => f.Name == "canvas" ? 0 : f.Name == "alertPanel" ? 5 : f.Name.EndsWith("Panel") ? 1 : f.Name.EndsWith("ScrollView") ? 2 : f.Name.EndsWith("ViewPort") ? 3 : 4))
         {
             var go = CreateField(field.Name, objects);
             objects[field.Name] = go;
