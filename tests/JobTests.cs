@@ -5,7 +5,11 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One short test for each job in shared/JOBS.md, as a person plays it.</summary>
+/// <summary>
+/// One short test for each job of the game, as a person plays it: level content, remote config, a
+/// round, the character, pick-ups, enemies, the continue prompt, the mystery box, game over, the
+/// store, bundles, free gems, persistence, push, pause and the log segment.
+/// </summary>
 public class JobTests
 {
     static int Number(string screen, string name)
@@ -80,48 +84,46 @@ public class JobTests
     [Fact]
     public void PickUpsAddCoinsGemsAndRagsAndAnOrbGivesAMount()
     {
-        // Coins along the ground, and a gem marker that zones fill at once.
-        using (var session = new Session(Session.Server("{\"GemSpawnTime\": 0}", Session.Zones(15, 2, 1, 15, 3, 1, 15, 6, 4))))
+        // Along the ground, near the start of each zone so that they are reached before the next
+        // zone moves the rag: two coins, a rag, a blue orb, and a gem marker that zones fill at once.
+        using (var session = new Session(Session.Server("{\"GemSpawnTime\": 0}", Session.Zones(15, 1, 1, 15, 2, 1, 15, 4, 13, 15, 7, 12, 15, 10, 4))))
         {
-            var game = session.Game;
+            var character = session.Game.character.GetComponent<Character>();
             var gems = StoreManager.GetNumberOfGems();
-            // The second round's first zone holds a blue orb.
-            Storage.IncrementNumberOfRoundsPlayed();
             session.Do("tap");
-
-            // The rag, then the orb, where the character runs, as a zone places them.
-            game.rag.SetPosition(game.character.GetPosition());
-            game.rag.SetColliderEnabled(true);
-            session.Do("wait 0.1");
-            Assert.Contains("text gameRagCountLabel: x1", session.Show());
-            Assert.Contains("character(character_rag)", session.Show());
-            Engine.Objects.First(o => o.name == "BlueOrb(Clone)").SetPosition(game.character.GetPosition());
-            session.Do("wait 0.1");
-            Assert.False(game.character.GetComponent<Character>().CharacterIsNormalOrRag());
 
             // A coin that is taken flies off to the counter, and is gone once there.
             GameObject coin = null;
             Assert.True(session.Until(() => (coin = Engine.Objects.FirstOrDefault(o => o.name == "Coin(Clone)" && o.GetComponent<Collectable>().Moving)) != null, 4));
+            Assert.True(session.Until(() => character.CharacterIsRag(), 1));
+            Assert.Contains("text gameRagCountLabel: x1", session.Show());
+            Assert.True(session.Until(() => !character.CharacterIsNormalOrRag(), 1));
             Assert.True(session.Until(() => !coin, 1));
-            session.Do("wait 1");
+            Assert.True(session.Until(() => StoreManager.GetNumberOfGems() > gems));
             Assert.True(Number(session.Show(), "gameCoinsLabel") >= 2);
-            Assert.True(StoreManager.GetNumberOfGems() > gems);
         }
     }
 
     [Fact]
-    public void AnEnemyDropsAMountThenEndsTheRun()
+    public void EachEnemyDropsAMountThenEndsTheRun()
     {
-        using (var session = new Session(Session.Server("{}", Session.GirlZones)))
+        // A girl, a lep that shoots as soon as it comes in, a wizard and a beam, on the ground.
+        foreach (var enemy in new[] { 1000, 2039, 3000, 59 })
         {
-            Storage.SetSelectedMount(PowerupType.PermanentMountUnicorn);
-            session.Restart();
-            Assert.Contains("character(character_unicorn)", session.Show());
-            session.Do("tap");
-            var character = session.Game.character.GetComponent<Character>();
-            Assert.True(session.Until(() => character.CharacterIsNormal()));
-            Assert.Equal(Game.GameState.Playing, session.Game.gameState);
-            Assert.True(session.Until(() => session.Game.gameState == Game.GameState.Continue));
+            using (var session = new Session(Session.Server("{}", Session.Zones(15, 2, enemy))))
+            {
+                StoreManager.GiveRag();
+                Storage.SetSelectedMount(PowerupType.PermanentMountUnicorn);
+                session.Restart();
+                Assert.Contains("character(character_unicorn)", session.Show());
+                session.Do("tap");
+                var character = session.Game.character.GetComponent<Character>();
+                Assert.True(session.Until(() => character.CharacterIsRag()));
+                Assert.Equal(Game.GameState.Playing, session.Game.gameState);
+                Assert.True(session.Until(() => session.Game.gameState == Game.GameState.Continue));
+                // The lep is still ahead: its bullet hit.
+                Assert.True(session.Game.lep.GetLeft() > session.Game.character.GetRight());
+            }
         }
     }
 
@@ -209,8 +211,9 @@ public class JobTests
             session.Do("click storeBuyBtn");
             var screen = session.Show();
             Assert.Equal(9, Regex.Matches(screen, "button iap\\(Clone\\)#").Count);
-            Assert.Contains("iap(Clone)#1/PriceLabel: (100000 coins) / $0.99", screen);
-            Assert.Contains("iap(Clone)#9/PriceLabel: (2000 gems) / $9.99", screen);
+            // Default prices, written in the device's culture.
+            Assert.Contains("iap(Clone)#1/PriceLabel: (100000 coins) / $" + 0.99, screen);
+            Assert.Contains("iap(Clone)#9/PriceLabel: (2000 gems) / $" + 9.99, screen);
             var coins = StoreManager.GetNumberOfCoins();
             session.Do("click iap(Clone)#1");
             Assert.Equal(coins, StoreManager.GetNumberOfCoins());
@@ -240,6 +243,13 @@ public class JobTests
         using (var session = new Session(Session.Server("{}", Session.Zones(15, 1, 1, 15, 12, 1000))))
         {
             Assert.Equal(2, StoreManager.GetNumberOfGems());
+            // The first round goes on after two videos, so that the second is the shorter.
+            session.Do("tap");
+            for (var video = 0; video < 2; video++)
+            {
+                session.Until(() => session.Game.gameState == Game.GameState.Continue);
+                session.Do("click continueVideoAdBtn", "tap");
+            }
             session.PlayToGameOver();
             StoreManager.GiveRag();
             StoreManager.DecrementGems(2);
@@ -253,7 +263,9 @@ public class JobTests
             Assert.Equal(2, Storage.GetNumberOfRoundsPlayed());
             Assert.Contains("character(character_pegasus)", after);
             Assert.True(Number(after, "gameOverTotalCoinsValue") > Number(before, "gameOverTotalCoinsValue"));
-            Assert.True(Storage.GetTotalDistance() > Storage.GetHighScore());
+            Assert.True(Number(after, "gameOverScoreValue") < Number(before, "gameOverScoreValue"));
+            Assert.Equal(Number(before, "gameOverScoreValue"), Number(after, "gameOverHighScoreValue"));
+            Assert.True(Number(after, "gameOverTotalDistanceValue") > Number(before, "gameOverTotalDistanceValue"));
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -15,6 +16,7 @@ public class StoreRuleTests
             Assert.Contains("text titleLabel: Not enough funds", screen);
             Assert.Contains("text action1ButtonLabel: Free gems/coins", screen);
             Assert.Contains("text action2ButtonLabel: Buy gems/coins", screen);
+            Assert.DoesNotContain("button storeCloseBtn", screen);
             session.Do("click action2Button");
             Assert.Contains("button iapDoneBtn", session.Show());
         }
@@ -45,7 +47,7 @@ public class StoreRuleTests
             Assert.DoesNotContain("button action1Button", session.Show());
 
             session.Do("click cancelButton");
-            PlayerPrefs.SetString("PowerupExpiryTimeKeyMountSpeed", (TimeManager.SecondsSinceEpoch() - 1).ToString());
+            PlayerPrefs.SetString("PowerupExpiryTimeKeyMountSpeed", (TimeManager.SecondsSinceEpoch() - 1).ToString(CultureInfo.InvariantCulture));
             session.Do("wait 0.1");
             Assert.Equal(0, Storage.SecondsRemainingForPowerupType(PowerupType.MountSpeed));
             Assert.Contains("StoreItemButton(Clone)#2/TextLabel: 15000", session.Show());
@@ -53,7 +55,7 @@ public class StoreRuleTests
     }
 
     [Fact]
-    public void AMountIsUnlockedWithGemsSelectedForTheNextRoundAndDeselected()
+    public void AMountIsUnlockedWithGemsOnceThenDeselectedAndSelectedForTheNextRound()
     {
         using (var session = Session.InStore(gems: 1000))
         {
@@ -62,15 +64,19 @@ public class StoreRuleTests
             session.Do("click StoreItemButton(Clone)#5", "click action1Button");
             Assert.Equal(702, StoreManager.GetNumberOfGems());
             Assert.Contains("character(character_dragon)", session.Show());
+            session.Do("click StoreItemButton(Clone)#5");
+            Assert.Contains("character(character_normal)", session.Show());
+            session.Do("click StoreItemButton(Clone)#5");
+            Assert.Contains("character(character_dragon)", session.Show());
+            Assert.Equal(702, StoreManager.GetNumberOfGems());
             session.Do("click storeCloseBtn", "click gameOverPlayAgainBtn", "wait 0.5");
             Assert.Contains("state: Playing", session.Show());
             Assert.Contains("character(character_dragon)", session.Show());
 
+            session.Restart();
             session.PlayToGameOver();
-            session.Do("click gameOverStoreBtn", "click StoreItemButton(Clone)#5");
-            Assert.Equal(PowerupType.ConvertGemToCoins, Storage.GetSelectedMount());
-            Assert.Contains("character(character_normal)", session.Show());
-            Assert.Equal(702, StoreManager.GetNumberOfGems());
+            session.Do("click gameOverStoreBtn");
+            Assert.Contains("button StoreItemButton(Clone)#5 [store_permanent_mount_dragon]", session.Show());
         }
     }
 

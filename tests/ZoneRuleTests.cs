@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -118,7 +119,7 @@ public class ZoneRuleTests
     {
         using (var session = new Session())
         {
-            PlayerPrefs.SetString("ZonesSyncTimeKey", (TimeManager.SecondsSinceEpoch() - 19 * 3600).ToString());
+            PlayerPrefs.SetString("ZonesSyncTimeKey", (TimeManager.SecondsSinceEpoch() - 19 * 3600).ToString(CultureInfo.InvariantCulture));
             Parse.ParseClient.DataFolder = Directory.CreateTempSubdirectory().FullName;
             session.Restart();
             Assert.Contains("state: LoadingZones", session.Show());
