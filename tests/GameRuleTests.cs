@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -103,16 +105,26 @@ public class GameRuleTests
     }
 
     [Fact]
-    public void TheMysteryBoxLosesBeforeThePrizeAttempt()
+    public void TheMysteryBoxLosesBeforeThePrizeAttemptWinsOnItAndWinsByChanceAfterIt()
     {
-        using (var session = new Session(Session.Server("{\"IncentiveDistance\": 20, \"IncentivePrizeAfter\": 2}", Session.Zones())))
+        using (var session = new Session(Session.Server("{\"IncentiveDistance\": 5, \"IncentivePrizeAfter\": 2}", Session.Zones())))
         {
-            var gems = StoreManager.GetNumberOfGems();
-            session.Do("tap");
-            session.Until(() => session.Game.gameState == Game.GameState.Incentive);
-            session.Do("click incentiveBoxBtn", "wait 2");
-            Assert.Contains("text incentiveTopLabel: Better luck next time...", session.Show());
-            Assert.Equal(gems, StoreManager.GetNumberOfGems());
+            // One attempt a round, each round in a new start of the game.
+            var wins = new List<bool>();
+            for (var attempt = 1; attempt <= 12; attempt++)
+            {
+                var gems = StoreManager.GetNumberOfGems();
+                session.Do("tap");
+                session.Until(() => session.Game.gameState == Game.GameState.Incentive);
+                session.Do("click incentiveBoxBtn", "wait 2");
+                var won = !session.Show().Contains("text incentiveTopLabel: Better luck next time...");
+                Assert.Equal(won, StoreManager.GetNumberOfGems() > gems);
+                wins.Add(won);
+                session.Restart();
+            }
+            Assert.False(wins[0]);
+            Assert.True(wins[1]);
+            Assert.Contains(false, wins.Skip(2));
         }
     }
 
@@ -122,12 +134,14 @@ public class GameRuleTests
         using (var session = new Session(Session.Server("{\"PowerupDuration\": 1}", Session.Zones())))
         {
             var character = session.Game.character;
+            StoreManager.GiveRag();
             session.Do("tap");
             character.GetComponent<Character>().SetCharacterToRandomPowerUp();
             session.Do("wait 0.5");
             Assert.False(character.GetComponent<Character>().CharacterIsNormalOrRag());
+            // A player who owns a rag comes back in rag form.
             session.Do("wait 0.6");
-            Assert.True(character.GetComponent<Character>().CharacterIsNormal());
+            Assert.True(character.GetComponent<Character>().CharacterIsRag());
         }
     }
 }

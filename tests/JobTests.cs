@@ -56,6 +56,7 @@ public class JobTests
             var screens = string.Join("\n", Enumerable.Range(0, 240).Select(_ => { session.Do("wait 0.25"); return session.Show(); }));
             Assert.Contains("marker '100 m'", screens);
             Assert.Contains("marker 'Record'", screens);
+            Assert.DoesNotContain("marker 'Record' x", screens);
             Assert.Contains("Subway(Clone)(Subway)", screens);
             Assert.Contains("state: Playing", session.Show());
             Assert.True(Number(session.Show(), "gameDistanceLabel") > 500);
@@ -76,6 +77,9 @@ public class JobTests
             Assert.True(session.Until(() => girl.ColliderEnabled() && girl.GetLeft() - character.GetRight() < 2.5f));
             session.Do("tap");
             Assert.True(character.GetBottom() > ground);
+            // A tap in the air does not jump again: the character is back on the ground in time.
+            session.Do("wait 0.2", "tap");
+            Assert.True(session.Until(() => character.GetBottom() < ground + 0.01f, 0.6f));
             Assert.True(session.Until(() => girl.GetRight() < character.GetLeft(), 2));
             Assert.Contains("state: Playing", session.Show());
         }
@@ -100,7 +104,15 @@ public class JobTests
             Assert.True(session.Until(() => !character.CharacterIsNormalOrRag(), 1));
             Assert.True(session.Until(() => !coin, 1));
             Assert.True(session.Until(() => StoreManager.GetNumberOfGems() > gems));
-            Assert.True(Number(session.Show(), "gameCoinsLabel") >= 2);
+            // Each pick-up counts once.
+            var screen = session.Show();
+            Assert.Equal(2, Number(screen, "gameCoinsLabel"));
+            Assert.Contains("text gameRagCountLabel: x1", screen);
+            Assert.Equal(gems + 1, StoreManager.GetNumberOfGems());
+
+            // The next zone's rag, taken on the mount, adds a rag and keeps the mount.
+            Assert.True(session.Until(() => StoreManager.GetNumberOfRags() == 2, 4));
+            Assert.False(character.CharacterIsNormalOrRag());
         }
     }
 
@@ -119,6 +131,8 @@ public class JobTests
                 session.Do("tap");
                 var character = session.Game.character.GetComponent<Character>();
                 Assert.True(session.Until(() => character.CharacterIsRag()));
+                // Thrown off, the character is invincible for a while.
+                session.Do("wait 0.5");
                 Assert.Equal(Game.GameState.Playing, session.Game.gameState);
                 Assert.True(session.Until(() => session.Game.gameState == Game.GameState.Continue));
                 // The lep is still ahead: its bullet hit.
@@ -134,6 +148,8 @@ public class JobTests
         {
             StoreManager.IncrementCoins(5000);
             StoreManager.GiveRag();
+            session.Restart();
+            Assert.Contains("character(character_rag)", session.Show());
             session.PlayToContinue();
             var screen = session.Show();
             Assert.Contains("text continueRagLabel: 1 rag", screen);
@@ -142,6 +158,7 @@ public class JobTests
             session.Do("click continueRagBtn");
             Assert.Contains("state: Playing", session.Show());
             Assert.Contains("text gameRagCountLabel: x0", session.Show());
+            Assert.Contains("character(character_normal)", session.Show());
         }
     }
 
@@ -150,6 +167,7 @@ public class JobTests
     {
         using (var session = new Session(Session.Server("{\"IncentiveDistance\": 20, \"IncentivePrizeAfter\": 1}", Session.Zones())))
         {
+            var gems = StoreManager.GetNumberOfGems();
             session.Do("tap");
             Assert.Contains("text gameIncentiveLabel: Mystery Box in 20m", session.Show());
             Assert.True(session.Until(() => session.Game.gameState == Game.GameState.Incentive));
@@ -162,6 +180,7 @@ public class JobTests
             session.Do("tap");
             Assert.Contains("state: Playing", session.Show());
             Assert.True(Number(session.Show(), "gameCoinsLabel") >= 25000);
+            Assert.Equal(gems + 50, StoreManager.GetNumberOfGems());
         }
     }
 
@@ -229,11 +248,14 @@ public class JobTests
     {
         using (var session = Session.InStore())
         {
-            session.Do("click storeFreeBtn");
-            Assert.Contains("text titleLabel: Content not ready", session.Show());
-            session.Do("click cancelButton", "wait 3", "click storeFreeBtn");
+            // The content is requested when the store opens, and again after each showing.
+            session.Do("wait 3", "click storeFreeBtn");
             Assert.Contains("offerwall", session.Output);
             Assert.Contains("text titleLabel: If you completed any tasks for free coins/gems", session.Show());
+            session.Do("click cancelButton", "click storeFreeBtn");
+            Assert.Contains("text titleLabel: Content not ready", session.Show());
+            session.Do("click cancelButton", "wait 3", "click storeFreeBtn");
+            Assert.Equal(2, Regex.Matches(session.Output, "offerwall").Count);
         }
     }
 

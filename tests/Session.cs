@@ -29,11 +29,12 @@ public sealed class Session : IDisposable
         Start();
     }
 
-    /// <summary>A new process starts with the game's static callbacks unset.</summary>
+    /// <summary>A new process starts with the game's static callbacks unset and the offerwall not connected.</summary>
     void Start()
     {
         StoreManager.CurrencyBalanceChanged = null;
         StoreManager.GoodBalanceChanged = null;
+        typeof(TapjoyUnity.Tapjoy).GetProperty("IsConnected").SetValue(null, false);
         Player = new Player();
     }
 
@@ -113,14 +114,15 @@ public sealed class Session : IDisposable
     public static readonly string GirlZones = Zones(15, 2, 1000);
 
     /// <summary>
-    /// One zone of each type, 16 rows of 40, each with the tiles given as row, column, tile. The
-    /// zones are wide, so that an enemy reaches the character before the next zone moves it.
+    /// One zone of each type, 16 rows of 60, each with the tiles given as row, column, tile. The
+    /// zones are wide, so that an enemy reaches the character, and a rag has flown to its counter,
+    /// before the next zone moves it.
     /// </summary>
     public static string Zones(params int[] tiles)
     {
         var zones = new[] { 1, 2, 10, 11, 12 }.Select(type =>
         {
-            var layout = Enumerable.Range(0, 16).Select(_ => new int[40]).ToArray();
+            var layout = Enumerable.Range(0, 16).Select(_ => new int[60]).ToArray();
             for (var i = 0; i < tiles.Length; i += 3) { layout[tiles[i]][tiles[i + 1]] = tiles[i + 2]; }
             return "{\"objectId\":\"z" + type + "\",\"zoneType\":" + type + ",\"layout\":[" + string.Join(",", layout.Select(r => "[" + string.Join(",", r) + "]")) + "]}";
         });

@@ -3,7 +3,10 @@ using System.Globalization;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The store's checks: funds, the rag cap, a running power-up, mounts and the gem conversion.</summary>
+/// <summary>
+/// The store's checks: funds, the rag cap, a running power-up, Rag Chance's rag, mounts with Mount
+/// Speed, and the gem conversion.
+/// </summary>
 public class StoreRuleTests
 {
     [Fact]
@@ -55,9 +58,24 @@ public class StoreRuleTests
     }
 
     [Fact]
-    public void AMountIsUnlockedWithGemsOnceThenDeselectedAndSelectedForTheNextRound()
+    public void RagChanceBoughtAfterTheFifthRoundPutsARagInTheNextRoundsFirstZoneOnly()
     {
-        using (var session = Session.InStore(gems: 1000))
+        using (var session = Session.InStore(coins: 5000))
+        {
+            for (var round = 2; round <= 5; round++) { Storage.IncrementNumberOfRoundsPlayed(); }
+            session.Do("click StoreItemButton(Clone)#3", "click action1Button", "click storeCloseBtn", "click gameOverPlayAgainBtn", "wait 1");
+            Assert.Contains("rag(rag)", session.Show());
+            session.PlayToGameOver();
+            session.Do("click gameOverPlayAgainBtn", "wait 1");
+            Assert.Contains("state: Playing", session.Show());
+            Assert.DoesNotContain("rag(rag)", session.Show());
+        }
+    }
+
+    [Fact]
+    public void AMountIsUnlockedWithGemsOnceThenDeselectedAndSelectedForTheNextRoundWhereMountSpeedDoublesTheDistance()
+    {
+        using (var session = Session.InStore(coins: 15000, gems: 1000))
         {
             session.Do("click StoreItemButton(Clone)#6", "click cancelButton");
             Assert.Equal(1002, StoreManager.GetNumberOfGems());
@@ -69,9 +87,17 @@ public class StoreRuleTests
             session.Do("click StoreItemButton(Clone)#5");
             Assert.Contains("character(character_dragon)", session.Show());
             Assert.Equal(702, StoreManager.GetNumberOfGems());
+            session.Do("click StoreItemButton(Clone)#2", "click action1Button");
             session.Do("click storeCloseBtn", "click gameOverPlayAgainBtn", "wait 0.5");
             Assert.Contains("state: Playing", session.Show());
             Assert.Contains("character(character_dragon)", session.Show());
+
+            // With Mount Speed, the distance grows twice as fast on the mount as once the girl has
+            // thrown the character off it.
+            Func<float> halfASecond = () => { var start = session.Game.distance; session.Do("wait 0.5"); return session.Game.distance - start; };
+            var onTheMount = halfASecond();
+            Assert.True(session.Until(() => session.Game.character.GetComponent<Character>().CharacterIsNormal(), 5));
+            Assert.InRange(onTheMount / halfASecond(), 1.8f, 2.2f);
 
             session.Restart();
             session.PlayToGameOver();
@@ -89,6 +115,8 @@ public class StoreRuleTests
             session.Do("click StoreItemButton(Clone)#1", "click action1Button");
             Assert.Contains("text storeGemsLabel: 1", session.Show());
             Assert.Contains("text storeCoinsLabel: " + (coins + 650), session.Show());
+            session.Do("click StoreItemButton(Clone)#1", "click action1Button", "click StoreItemButton(Clone)#1");
+            Assert.Contains("text titleLabel: Not enough funds", session.Show());
         }
     }
 }

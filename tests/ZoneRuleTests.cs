@@ -35,8 +35,11 @@ public class ZoneRuleTests
         var tiles = zone.layout.SelectMany(row => row).ToList();
         Assert.Equal(1, tiles.Count(t => t == (int)Tile.Rag));
         Assert.Equal(2, tiles.Count(t => t == (int)Tile.RagPossibleLocation));
+        zone.layout[0][0] = (int)Tile.GemPossibleLocation;
+        Assert.True(zone.SetPowerupToRandomSpot(Tile.GemPossibleLocation));
         zone.Reset();
         Assert.Equal(3, zone.layout.SelectMany(row => row).Count(t => t == (int)Tile.RagPossibleLocation));
+        Assert.Equal((int)Tile.GemPossibleLocation, zone.layout[0][0]);
     }
 
     [Fact]
@@ -93,6 +96,66 @@ public class ZoneRuleTests
             Assert.True(early.Count(t => t == Zone.ZoneType.Easy) > early.Count(t => t == Zone.ZoneType.Hard));
             Assert.DoesNotContain(Zone.ZoneType.Easy, late);
             Assert.True(late.Count(t => t == Zone.ZoneType.Hard) > late.Count(t => t == Zone.ZoneType.Medium));
+        }
+    }
+
+    /// <summary>
+    /// The items that markers become in the zones of a round drawn one a second from its start, by
+    /// the second; each zone's items turn back into markers after it, as the game does.
+    /// </summary>
+    static List<KeyValuePair<int, Tile>> Items(Session session, int seconds)
+    {
+        var character = session.Game.character.GetComponent<Character>();
+        session.Game.zoneGenerator.StartGame(character);
+        var items = new List<KeyValuePair<int, Tile>>();
+        for (var second = 0; second < seconds; second++)
+        {
+            var zone = session.Game.zoneGenerator.GenerateZone(second, character);
+            items.AddRange(zone.layout.SelectMany(row => row).Select(t => (Tile)t).Where(t => t == Tile.Rag || t == Tile.BlueOrb || t == Tile.Gem).Select(t => new KeyValuePair<int, Tile>(second, t)));
+            zone.Reset();
+        }
+        return items;
+    }
+
+    [Fact]
+    public void MarkersBecomeOrbsFromTheThirdRoundRagsFromTheFifthAndGemsAfterTheirSpawnTime()
+    {
+        using (var session = new Session())
+        {
+            for (var round = 1; round <= 5; round++)
+            {
+                Storage.IncrementNumberOfRoundsPlayed();
+                var items = Items(session, 600);
+                Assert.Equal(round >= 3, items.Any(i => i.Value == Tile.BlueOrb));
+                Assert.Equal(round >= 5, items.Any(i => i.Value == Tile.Rag));
+                if (round == 1)
+                {
+                    // A gem comes GemSpawnTime (78 s) of play after the last one.
+                    var gems = items.Where(i => i.Value == Tile.Gem).Select(i => i.Key).Prepend(0).ToList();
+                    Assert.True(gems.Count > 2);
+                    Assert.All(gems.Zip(gems.Skip(1), (last, next) => next - last), gap => Assert.True(gap > 78));
+                }
+            }
+            // Rag Chance adds a rag before the first one at 30 s.
+            Assert.DoesNotContain(Items(session, 30), i => i.Value == Tile.Rag);
+            PlayerPrefs.SetString("PowerupExpiryTimeKeyRagChance", (TimeManager.SecondsSinceEpoch() + 60).ToString(CultureInfo.InvariantCulture));
+            Assert.Contains(Items(session, 30), i => i.Value == Tile.Rag);
+        }
+    }
+
+    [Fact]
+    public void AGemsSpawnTimeCountsThePlayOfEarlierRounds()
+    {
+        // Each zone holds a gem marker and a girl, and a gem comes a second of play after the last.
+        using (var session = new Session(Session.Server("{\"GemSpawnTime\": 1}", Session.Zones(15, 1, 4, 15, 2, 1000))))
+        {
+            // The first round's only zone comes at its start, and the round lasts longer than a second.
+            session.PlayToGameOver();
+            Assert.Equal(2, StoreManager.GetNumberOfGems());
+            // The second round's first zone from the server comes half a second into it: before a
+            // second of its own play, after more than a second in all.
+            session.Do("click gameOverPlayAgainBtn");
+            Assert.True(session.Until(() => Engine.Objects.Any(o => o.name == "Gem(Clone)"), 1.2f));
         }
     }
 
