@@ -16,7 +16,8 @@ public class AdManager : MonoBehaviour, IRewardedVideoAdListener, INonSkippableV
 	const int NonSkippableVideoAdType = 128;
 
 	/// <summary>
-	/// Invoked from both the finished and the closed callbacks of either video type.
+	/// Invoked once per video, from whichever of its finished and closed callbacks comes first,
+	/// then cleared; the caller sets it again before the next video.
 	/// </summary>
 	public static Action VideoAdDidFinish = null;
 	string appKey  = "YOUR_APPODEAL_APP_KEY";
@@ -111,6 +112,7 @@ public class AdManager : MonoBehaviour, IRewardedVideoAdListener, INonSkippableV
 		if (VideoAdDidFinish != null)
 		{
 			VideoAdDidFinish ();
+			VideoAdDidFinish = null;
 		}
 	}
 	
@@ -121,6 +123,7 @@ public class AdManager : MonoBehaviour, IRewardedVideoAdListener, INonSkippableV
 		if (VideoAdDidFinish != null)
 		{
 			VideoAdDidFinish ();
+			VideoAdDidFinish = null;
 		}
 	}
 	#endregion	
@@ -148,6 +151,7 @@ public class AdManager : MonoBehaviour, IRewardedVideoAdListener, INonSkippableV
 		if (VideoAdDidFinish != null)
 		{
 			VideoAdDidFinish ();
+			VideoAdDidFinish = null;
 		}
 	}
 
@@ -157,6 +161,7 @@ public class AdManager : MonoBehaviour, IRewardedVideoAdListener, INonSkippableV
 		if (VideoAdDidFinish != null)
 		{
 			VideoAdDidFinish ();
+			VideoAdDidFinish = null;
 		}
 	}
 

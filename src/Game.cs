@@ -616,30 +616,30 @@ public class Game : MonoBehaviour {
                 StartCoroutine(gameIncentiveLabel.Flash(0.125f, 0f, 8, 0f, () => { }));
                 flashIncentive = false;
             }
+        }
 
-            // The awards are applied inside the branch that is still before incentiveDistance. A
-            // milestone crossed after that point keeps its flag set but is not paid here.
-            if (award100mIncentive || award500mIncentive) {
-                AnimateCoinsFromCenterOfScreen();
-            }
+        // The awards are paid on the frame their milestone is crossed, before or after
+        // incentiveDistance, so a flag is never left for the next round.
+        if (award100mIncentive || award500mIncentive) {
+            AnimateCoinsFromCenterOfScreen();
+        }
 
-            if (award100mIncentive) {
-                collectedCoins += ParseManager.Incentive100mWinAmount();
-                LayoutGameCoins();
-                
-                gameIncentive100m.SetAlpha(1f);
-                StartCoroutine(gameIncentive100m.FadeOut(0.7f, 0.7f, () => { }));
-                award100mIncentive = false;
-            }
+        if (award100mIncentive) {
+            collectedCoins += ParseManager.Incentive100mWinAmount();
+            LayoutGameCoins();
+            
+            gameIncentive100m.SetAlpha(1f);
+            StartCoroutine(gameIncentive100m.FadeOut(0.7f, 0.7f, () => { }));
+            award100mIncentive = false;
+        }
 
-            if (award500mIncentive) {
-                collectedCoins += ParseManager.Incentive500mWinAmount();
-                LayoutGameCoins();
+        if (award500mIncentive) {
+            collectedCoins += ParseManager.Incentive500mWinAmount();
+            LayoutGameCoins();
 
-                gameIncentive500m.SetAlpha(1f);
-                StartCoroutine(gameIncentive500m.FadeOut(0.7f, 0.7f, () => { }));
-                award500mIncentive = false;
-            }
+            gameIncentive500m.SetAlpha(1f);
+            StartCoroutine(gameIncentive500m.FadeOut(0.7f, 0.7f, () => { }));
+            award500mIncentive = false;
         }
     }
 
@@ -1140,6 +1140,7 @@ public class Game : MonoBehaviour {
             rag.DeltaX (movement);
             if (rag.GetRight () < Camera.main.MinX ()) {
                 rag.SetLeftToFactorOfScreen(1.1f);
+                rag.SetColliderEnabled(false);
             }
         } else if (!rc.FinishedMoving) {
             rc.UpdatePosition (gameTime);

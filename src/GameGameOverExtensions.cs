@@ -130,14 +130,17 @@ public static class GameGameOverExtensions {
 
     public static void CreateGameOverButtonHandlers (this Game self) {
         // Play Again
+        var fadingOut = false;
         self.gameOverPlayAgainBtn.GetComponent<Button>().onClick.AddListener (()=>{
-            // Ignores clicks while the panel is fading in or when another state is active, so a
-            // round cannot be started twice.
-            if (self.gameState != Game.GameState.GameOver) {
+            // Ignores clicks while the panel is fading in or out or when another state is active, so
+            // a round cannot be started twice.
+            if (self.gameState != Game.GameState.GameOver || fadingOut) {
                 return;
             }
 
+            fadingOut = true;
             self.StartCoroutine(self.gameOverPanel.FadeOut (0.2f, () => {
+                fadingOut = false;
                 self.StartGame ();
             }));
         });

@@ -13,6 +13,11 @@ public static class GameIncentivePanelExtensions
 	public static void AddIncentiveBoxListener (this Game self)
 	{
 		self.incentiveBoxBtn.GetComponent<Button> ().onClick.AddListener (() => {
+			// The box grows from scale one once tapped, so a tap while it opens is ignored and the
+			// prize is rolled once.
+			if (self.incentiveBoxBtn.transform.localScale.x != 1f) {
+				return;
+			}
 			var prize = ParseManager.IncentivePrizeAfter ();
 			var attained = Storage.GetNumberOfIncentivesAttained ();
 			var win = false;
@@ -49,6 +54,9 @@ public static class GameIncentivePanelExtensions
 							StoreManager.IncrementGems (numGems);
 							self.LayoutStoreCoinsAndGems ();
 						} else {
+							// Nothing flies out on a loss, so this showing's images are released.
+							self.incentiveCoinsToAnimate.ForEach (UnityEngine.Object.Destroy);
+							self.incentiveGemsToAnimate.ForEach (UnityEngine.Object.Destroy);
 							self.incentiveTryAgain.SetHidden (false);
 							self.incentiveTopLabel.SetText ("Better luck next time...");
 							self.incentiveBottomLabel.SetText ("You don't want to miss the\nMystery prize, trust me. Try again!");
@@ -105,7 +113,7 @@ public static class GameIncentivePanelExtensions
 		self.incentiveTryAgain.SetRectTransformHeight (self.incentiveBoxBtn.GetRectTransformSize ().y, true);
 		self.incentiveTryAgain.SetRectTransformPositionRelativeToParent (0.5f, 0.5f);
 		self.incentiveYouWonLabel.SetFontSize (self.incentivePanel.GetWidth () * 0.03f);
-		self.incentiveYouWonLabel.SetRectTransformLocalPositionX (self.incentiveYouWon.GetRectTransformPosition ().x);
+		self.incentiveYouWonLabel.SetRectTransformLocalPositionX (self.incentiveYouWon.GetRectTransformLocalPosition ().x);
 		self.incentiveYouWonLabel.SetRectTransformLocalPositionY (self.incentiveYouWon.GetRectTransformLocalBottom () + self.incentiveYouWon.GetRectTransformSize ().y * 19.0f / 113.0f);
 		self.incentiveBoxBtn.SetHidden (false);
 		self.incentiveBoxBtn.SetAlpha (1.0f);
@@ -130,8 +138,8 @@ public static class GameIncentivePanelExtensions
 
 	public static void ShowIncentivePanel (this Game self)
 	{
-		// New lists are made on each showing; images the previous win did not animate are not
-		// destroyed here.
+		// New lists are made on each showing; the previous showing's images were destroyed when
+		// they flew out or when it lost.
 		self.incentiveCoinsToAnimate = new List<GameObject> ();
 		self.incentiveGemsToAnimate = new List<GameObject> ();
 		for (int i = 0; i < NumberToAnimate; i++) {
@@ -155,8 +163,8 @@ public static class GameIncentivePanelExtensions
 		self.gameIncentive100m.SetXToFactorOfScreen (0.5f);
 		self.gameIncentive500m.SetYToFactorOfScreen (0.5f);
 
-		self.gameIncentive100m.SetXToFactorOfScreen (0.5f);
-		self.gameIncentive500m.SetYToFactorOfScreen (0.5f);
+		self.gameIncentive100m.SetYToFactorOfScreen (0.5f);
+		self.gameIncentive500m.SetXToFactorOfScreen (0.5f);
 }
 
 }

@@ -291,11 +291,10 @@ public static class GameObjectRectTransformExtensions {
     }
 
     /// <summary>
-    /// Throws when the object has no parent, because parent is dereferenced before gameObject. The
-    /// null check in GetParentRectTransformSize therefore never sees null.
+    /// Null when the object has no parent, so GetParentRectTransformSize gives a zero size.
     /// </summary>
     public static GameObject GetParentObject(this GameObject self) {
-        return self.transform.parent.gameObject;
+        return self.transform.parent == null ? null : self.transform.parent.gameObject;
         
     }
 
@@ -516,8 +515,8 @@ public static class GameObjectSpriteRendererExtensions {
         
     /// <summary>
     /// Moves the x and y scale linearly toward the target over the duration. The callback runs
-    /// after every intermediate step; completion runs once at the end. The z scale is never changed
-    /// by the loop, but assigning the Vector2 target at the end sets z to 0.
+    /// after every intermediate step; completion runs once at the end, at once when the scale is
+    /// already the target. The z scale is kept.
     /// </summary>
     public static IEnumerator ScaleTo(this GameObject self, Vector2 scale, float duration, Action callback, Action completion) {
         Vector2 selfScale = self.transform.localScale;
@@ -525,7 +524,7 @@ public static class GameObjectSpriteRendererExtensions {
         // Records which way each axis must travel. An axis already equal to its target counts as
         // -1.
         Vector2 direction = new Vector2(scale.x > selfScale.x ? 1 : -1, scale.y > selfScale.y ? 1 : -1);
-        var continueLoop = true;
+        var continueLoop = selfScale.x != scale.x || selfScale.y != scale.y;
         while (continueLoop) {
             selfScale = self.transform.localScale;
             var newScale = new Vector2(selfScale.x + diffPerSecond.x * Time.deltaTime, selfScale.y + diffPerSecond.y * Time.deltaTime);
@@ -534,10 +533,10 @@ public static class GameObjectSpriteRendererExtensions {
             // 1 to 2 over 0.5 s adds 2 per second, so a 0.3 s frame would land on 1.6, but one
             // further 0.3 s frame would reach 2.2 and is clamped to 2.
             if ((newScale.x - scale.x) * direction.x > 0 || (newScale.y - scale.y) * direction.y > 0) {
-                self.transform.localScale = scale;
+                self.transform.localScale = new Vector3(scale.x, scale.y, self.transform.localScale.z);
                 continueLoop = false;
             } else {
-                self.transform.localScale = newScale;
+                self.transform.localScale = new Vector3(newScale.x, newScale.y, self.transform.localScale.z);
                 if (callback != null) {
                     callback();
                 }

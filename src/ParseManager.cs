@@ -234,7 +234,7 @@ public class ParseManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Tiers other than 1–5 return 0.
+    /// Tiers other than 1–5 return 0, and so does gem tier 5, for which there is no gem pack.
     /// </summary>
     public static int AmountForTier(int tier, bool isCoin)
     {
@@ -249,7 +249,7 @@ public class ParseManager : MonoBehaviour
 			case 4:
                 return isCoin ? Tier4Coins() : Tier4Gems();
 			case 5:
-                return isCoin ? Tier5Coins() : Tier4Gems();
+                return isCoin ? Tier5Coins() : 0;
         }
 
         return 0;

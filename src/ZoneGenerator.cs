@@ -213,12 +213,11 @@ public class ZoneGenerator : MonoBehaviour
 		StartCoroutine(FindZonesAsync(delegate(IEnumerable<ParseObject> objects) 
 		{ 
 			Handheld.StopActivityIndicator();
-			// allZones is replaced before the result is checked, so a failed fetch discards zones
-			// loaded from disk and HasZones becomes false.
-			allZones = new Dictionary<int, List<Zone>>();
 			
 			if (objects != null && !MakeZoneLoadFailFromServer())
 			{
+				// allZones is replaced only on success, so a failed fetch keeps the zones it had.
+				allZones = new Dictionary<int, List<Zone>>();
 				foreach (ParseObject zoneObject in objects)
 				{
 					Zone zone = new Zone(zoneObject);
@@ -282,6 +281,8 @@ public class ZoneGenerator : MonoBehaviour
 		FirstZone = Zone.GenerateFirstZone(character);
 		// The first zone is always Blank, so the next zone is Coin or an enemy zone.
 		lastZoneType = (Zone.ZoneType)FirstZone.zoneType;
+		// Round time starts again at zero, and so does the time of the last background change.
+		lastChangeBackgroundTime = 0f;
 		
 		GenerateItemSpawnTimes();
 	}

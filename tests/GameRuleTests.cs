@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules of the config, the continue prompt, the mystery box, game over and the character.</summary>
+/// <summary>The rules of the config, the continue prompt, the mystery box, game over, the character and the rag.</summary>
 public class GameRuleTests
 {
     [Fact]
@@ -119,12 +119,28 @@ public class GameRuleTests
                 session.Do("click incentiveBoxBtn", "wait 2");
                 var won = !session.Show().Contains("text incentiveTopLabel: Better luck next time...");
                 Assert.Equal(won, StoreManager.GetNumberOfGems() > gems);
+                // The coin and gem images that fly out of the panel do not outlive the showing.
+                Assert.DoesNotContain(Engine.Objects, o => o.name == "CoinImage(Clone)" || o.name == "GemImage(Clone)");
                 wins.Add(won);
                 session.Restart();
             }
             Assert.False(wins[0]);
             Assert.True(wins[1]);
             Assert.Contains(false, wins.Skip(2));
+        }
+    }
+
+    [Fact]
+    public void ARagThatIsNotTakenIsGoneOnceItPassesTheLeftEdge()
+    {
+        // A rag above the running character, near the start of each zone.
+        using (var session = new Session(Session.Server("{}", Session.Zones(3, 1, 13))))
+        {
+            var rag = session.Game.rag;
+            session.Do("tap");
+            Assert.True(session.Until(() => rag.GetLeft() < 0, 2));
+            Assert.True(session.Until(() => !rag.ColliderEnabled(), 1.5f));
+            Assert.Equal(0, StoreManager.GetNumberOfRags());
         }
     }
 

@@ -172,14 +172,15 @@ public class JobTests
             Assert.Contains("text gameIncentiveLabel: Mystery Box in 20m", session.Show());
             Assert.True(session.Until(() => session.Game.gameState == Game.GameState.Incentive));
             Assert.Contains("text incentiveBottomLabel: Tap to open", session.Show());
-            session.Do("click incentiveBoxBtn", "wait 2");
+            // A second tap while the box opens wins nothing more.
+            session.Do("click incentiveBoxBtn", "click incentiveBoxBtn", "wait 2");
             var screen = session.Show();
             Assert.Contains("text incentiveTopLabel: Congratulations!", screen);
             Assert.Contains("text incentiveYouWonLabel: 25000 coins   50 gems", screen);
             Assert.Contains("state: IncentiveDone", screen);
             session.Do("tap");
             Assert.Contains("state: Playing", session.Show());
-            Assert.True(Number(session.Show(), "gameCoinsLabel") >= 25000);
+            Assert.InRange(Number(session.Show(), "gameCoinsLabel"), 25000, 49999);
             Assert.Equal(gems + 50, StoreManager.GetNumberOfGems());
         }
     }
@@ -197,8 +198,10 @@ public class JobTests
             Assert.Contains("text gameOverTotalDistanceValue: " + distance, screen);
             Assert.True(Number(screen, "gameOverCollectedValue") > 0);
             Assert.True(Number(screen, "gameOverTotalCoinsValue") >= Number(screen, "gameOverCollectedValue"));
-            session.Do("click gameOverPlayAgainBtn", "wait 0.5");
+            // A second click while the panel fades out starts no second round.
+            session.Do("click gameOverPlayAgainBtn", "click gameOverPlayAgainBtn", "wait 0.5");
             Assert.Contains("state: Playing", session.Show());
+            Assert.Equal(2, Storage.GetNumberOfRoundsPlayed());
         }
     }
 
