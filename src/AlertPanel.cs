@@ -191,9 +191,9 @@ public class AlertPanel : MonoBehaviour
 			previousButton = button;
 		}
 
-		float gameObjectHeight = 4f * panelBorder + titleImage.GetRectTransformSize ().y + messageImage.GetRectTransformSize ().y + buttonsImage.GetRectTransformSize ().y;
+		float stackHeight = 4f * panelBorder + titleImage.GetRectTransformSize ().y + messageImage.GetRectTransformSize ().y + buttonsImage.GetRectTransformSize ().y;
 		// Centres the stack: a panel of 1000 holding a stack of 600 gets a top offset of 200.
-		float topOffset = (this.gameObject.GetRectTransformSize ().y - gameObjectHeight) / 2f;
+		float topOffset = (this.gameObject.GetRectTransformSize ().y - stackHeight) / 2f;
 
 		titleImage.SetRectTransformPositionTopRelativeToParent (1f);
 		titleImage.SetRectTransformLocalPositionTop (titleImage.GetRectTransformLocalTop () - topOffset);

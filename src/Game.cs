@@ -380,7 +380,7 @@ public class Game : MonoBehaviour {
     }
 
 
-    void Fuckboy() {
+    void LogRetry() {
         Debug.Log("retry...");
     }
 
@@ -402,7 +402,7 @@ public class Game : MonoBehaviour {
                 "Please try again later",
                 new string[]{},
                 (string title, int index) => {
-                Fuckboy();
+                    LogRetry();
                     zoneGenerator.LoadZonesFromServer ();
                 },
                 "Try Again"
@@ -1256,13 +1256,13 @@ public class Game : MonoBehaviour {
         var maxY = Camera.main.MaxY ();
 
         var size = (maxY - groundY) / NumRows;
-        var minY = groundY + size * 0.5f;
-        var maxYY = maxY - size * 0.5f;
+        var bottomRowY = groundY + size * 0.5f;
+        var topRowY = maxY - size * 0.5f;
 
         // Row 0 sits half a tile below the top and the last row half a tile above the ground. The
         // rows in between are spread evenly. Using max(rowCount, 2) avoids dividing by zero when a
         // layout has a single row.
-        return new Vector2 (currentZone.X + (x + 0.5f) * size, maxYY - (maxYY - minY) * (y / (Math.Max (rowCount, 2) - 1f)));
+        return new Vector2 (currentZone.X + (x + 0.5f) * size, topRowY - (topRowY - bottomRowY) * (y / (Math.Max (rowCount, 2) - 1f)));
     }
 
     GameObject CreateCollectable (string name, Vector2 position) {

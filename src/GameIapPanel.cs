@@ -35,10 +35,10 @@ public class Iap : MonoBehaviour {
 	public static string HTMLTitle(string title, bool isCoins) {
 		var coinColor = "<color=#edbc4b>Coins</color>";
 		var gemColor = "<color=#bd44b0>Gems</color>";
-		var colorTitleSuffix = "#5dd2ee";
+		var titleColor = "#5dd2ee";
 		// Returns rich text such as "Pile of Coins", with the tier word and the currency word in
 		// separate colours.
-		return "<color=" + colorTitleSuffix + ">" + title + " of </color>" + (isCoins ? coinColor : gemColor);
+		return "<color=" + titleColor + ">" + title + " of </color>" + (isCoins ? coinColor : gemColor);
 	}
 
 	public static string TitleForType(Iap.IapType type) {

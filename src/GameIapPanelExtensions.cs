@@ -86,18 +86,18 @@ public static class GameIapPanelExtensions
 
 		float paddingBetweenIaps = 0;
 		float paddingOutside = 0;
-		float toReturnX = 0;
+		float iapWidth = 0;
 
 
         foreach (var iap in self.iaps)
         {
             iap.GetComponent<RectTransform>().SetParent(iapTransform, false);
             iap.SetRectTransformHeightToFactorOfParent(235.0f / 596.0f);//iap's height as part of scrollview height 
-            toReturnX = iap.GetWidth();
+            iapWidth = iap.GetWidth();
             // Gaps scale with item width: for a 235-wide item the gap between items is 86 and the
             // outer margin is 62.
-            paddingBetweenIaps = toReturnX * 86.0f / 235.0f;
-            paddingOutside = toReturnX * 62.0f / 235.0f;
+            paddingBetweenIaps = iapWidth * 86.0f / 235.0f;
+            paddingOutside = iapWidth * 62.0f / 235.0f;
            
             iap.GetComponent<Button> ().onClick.AddListener (() => {
 				var iapComponent = iap.GetComponent<Iap> ();
@@ -107,7 +107,7 @@ public static class GameIapPanelExtensions
 
 			// Content width is both margins plus all items plus the gaps, e.g. 3 items of 235 give
 			// 124 + 705 + 172 = 1001.
-			self.iapScrollViewContent.SetRectTransformWidth(paddingOutside * 2.0f + toReturnX * self.iaps.Count  + paddingBetweenIaps * (self.iaps.Count - 1));
+			self.iapScrollViewContent.SetRectTransformWidth(paddingOutside * 2.0f + iapWidth * self.iaps.Count  + paddingBetweenIaps * (self.iaps.Count - 1));
 
 		foreach (var iapObj in self.iaps) {
 			// Only the first item starts at the outer margin; after it x is never 0 again.

@@ -310,7 +310,7 @@ public static class GameStorePanelExtensions {
           powerup.Title,
           $"You have the maxmimum of 9 rag already.",
           new string[] { },
-          (title, idnex) => { },
+          (title, index) => { },
           "Dismiss"
         );
       } else {

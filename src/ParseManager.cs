@@ -504,9 +504,9 @@ public class ParseManager : MonoBehaviour
     }
     #endregion
 
-    #region  Ingentive config
+    #region  Incentive config
     /*
-        All incintive config options
+        All incentive config options
     */
 	public static int Incentive100mWinAmount()
 	{

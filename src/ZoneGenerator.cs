@@ -258,10 +258,10 @@ public class ZoneGenerator : MonoBehaviour
 	
 	private List<Zone> AllZonesForType(int type)
 	{
-		List<Zone> allZones = this.allZones[type];
+		List<Zone> zones = allZones[type];
 		// Returns a copy so pool removals leave allZones intact; the Zone objects are shared.
 		// Throws if the type has no entry.
-		return allZones.GetRange(0, allZones.Count);
+		return zones.GetRange(0, zones.Count);
 	}
 	
 	// Setup
@@ -484,18 +484,18 @@ public class ZoneGenerator : MonoBehaviour
 		if (numPlayed >= 5)
 		{
 			// check to see if there is chance for another rag possibility
-			bool hasRagRandom = Storage.SecondsRemainingForPowerupType(PowerupType.RagChance) > 0;
-			if (hasRagRandom)
+			bool hasRagChance = Storage.SecondsRemainingForPowerupType(PowerupType.RagChance) > 0;
+			if (hasRagChance)
 			{
 				ragSpawnTimes.Add(rand.Next(10, 20));
 			}
 			ragSpawnTimes.Add(rand.Next(30, 60));
-			if (hasRagRandom)
+			if (hasRagChance)
 			{
 				ragSpawnTimes.Add(rand.Next(85, 95));
 			}
 			ragSpawnTimes.Add(rand.Next(120, 180));
-			if (hasRagRandom)
+			if (hasRagChance)
 			{
 				ragSpawnTimes.Add(rand.Next(235, 245));
 			}
@@ -520,18 +520,18 @@ public class ZoneGenerator : MonoBehaviour
 		for (int type = 1; type <= 3; type++)
 		{	
 		
-			// First bit of expression: the heavyside function. Only returns 1 or 0
-			float easy_probability_filter = ((2f*t/tau + (1f - t/tau)*(4-type))/6f) > 0f ? 1f : 0f;
-			float medium_probability_filter = ((2f*t/tau + (1f - t/tau)*3)/6f) > 0f ? 1f : 0f;
-			float hard_probability_filter = ((2f*t/tau + (1f - t/tau)*2)/6f) > 0f ? 1f : 0f;
-			float girlfriend_probability_filter = ((2f*t/tau + (1f - t/tau)*1)/6f) > 0f ? 1f : 0f;
+			// First bit of expression: the Heaviside function. Only returns 1 or 0
+			float typeFilter = ((2f*t/tau + (1f - t/tau)*(4-type))/6f) > 0f ? 1f : 0f;
+			float easyFilter = ((2f*t/tau + (1f - t/tau)*3)/6f) > 0f ? 1f : 0f;
+			float mediumFilter = ((2f*t/tau + (1f - t/tau)*2)/6f) > 0f ? 1f : 0f;
+			float hardFilter = ((2f*t/tau + (1f - t/tau)*1)/6f) > 0f ? 1f : 0f;
 			
 			// The weight of type k (1 Easy, 2 Medium, 3 Hard) is (2t/τ + (1 − t/τ)(4 − k))/6,
 			// clipped at 0, and is normalized by the sum of all three. At t=0 the probabilities
 			// are 1/2, 1/3, 1/6. At t=τ they are 1/3 each. At t=2τ they are 1/6, 1/3, 1/2. From
 			// t=3τ, Easy is 0. τ must be nonzero.
-			probs[type-1] = ((2f*t/tau + (1f - t/tau)*(4-type))/6f)*easy_probability_filter / (((2f*t/tau + (1f - t/tau)*3)/6f)*medium_probability_filter + 
-				((2f*t/tau + (1f - t/tau)*2)/6f)*hard_probability_filter + ((2f*t/tau + (1f - t/tau)*1)/6f)*girlfriend_probability_filter);
+			probs[type-1] = ((2f*t/tau + (1f - t/tau)*(4-type))/6f)*typeFilter / (((2f*t/tau + (1f - t/tau)*3)/6f)*easyFilter + 
+				((2f*t/tau + (1f - t/tau)*2)/6f)*mediumFilter + ((2f*t/tau + (1f - t/tau)*1)/6f)*hardFilter);
 		
 		}
 		
