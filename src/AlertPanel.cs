@@ -66,7 +66,7 @@ public class AlertPanel : MonoBehaviour
 		cancelButtonLabel.SetFontSize(labelFontSize);
 
 		// Buttons take 7% of the panel height, e.g. 70 for a height of 1000.
-		float buttonsHeight = gameObject.GetRectTransformSize().y * 0.07f / 1f;
+		float buttonsHeight = gameObject.GetRectTransformSize().y * 0.07f;
 		action1Button.SetRectTransformHeight(buttonsHeight);
 		action2Button.SetRectTransformHeight(buttonsHeight);
 		cancelButton.SetRectTransformHeight(buttonsHeight);

@@ -1020,11 +1020,10 @@ public class Game : MonoBehaviour {
                 var changeBackgroundSpeedFactor = (halfBG - Mathf.Abs(halfBG - timeSinceChangingBackground)) / halfBG;
 
                 var currSpeed = backgroundSpeed * 1.1f;
-                var maxSpeed = changingBackgroundMaxSpeed;
 
                 // The factor is squared so the speed ramps slowly. It starts at 110% of the
                 // current speed and peaks at 370 at the midpoint.
-                var newBackgroundSpeed = currSpeed + (maxSpeed - currSpeed) * (changeBackgroundSpeedFactor * changeBackgroundSpeedFactor);
+                var newBackgroundSpeed = currSpeed + (changingBackgroundMaxSpeed - currSpeed) * (changeBackgroundSpeedFactor * changeBackgroundSpeedFactor);
                 MoveBackgroundByAmount (newBackgroundSpeed * Time.deltaTime);
 
                 // The image tagged "1" is swapped when the factor rises through 0.85, and the
@@ -1243,7 +1242,6 @@ public class Game : MonoBehaviour {
     public float distance, incentiveDistance, gameTime;
 
     public float SizeOfCoinTile () {
-        var groundY = this.groundY;
         var maxY = Camera.main.MaxY ();
 
         // The space between the ground and the top of the screen is split into 16 rows. This size
@@ -1252,7 +1250,6 @@ public class Game : MonoBehaviour {
     }        
     
     Vector2 PositionForTile (int x, int y, int rowCount) {
-        var groundY = this.groundY;
         var maxY = Camera.main.MaxY ();
 
         var size = (maxY - groundY) / NumRows;

@@ -63,7 +63,7 @@ public static class GameIncentivePanelExtensions
 						}
 						// The fade starts from the fraction of the scale-up still left, e.g. scale
 						// 3 of a target 5 starts at 1 - 2/4 = 0.5.
-						self.StartCoroutine (self.incentiveBoxBtn.FadeOut (1.0f - 1.0f * ((newScale - 1.0f) / (scaleAmount - 1.0f)), 0.0f, () => {
+						self.StartCoroutine (self.incentiveBoxBtn.FadeOut (1.0f - (newScale - 1.0f) / (scaleAmount - 1.0f), 0.0f, () => {
 							Debug.Log ("incentive done finally");
 							self.gameState = Game.GameState.IncentiveDone;
 						}));
@@ -77,10 +77,8 @@ public static class GameIncentivePanelExtensions
 
 	public static void AnimateImagesToOutsideOfIncentivePanel (this Game self, List<GameObject> objects)
 	{
-		// The image is captured in a local so each coroutine destroys its own object when its move
-		// ends.
-		foreach (var a in objects) {
-			var image = a;
+		// Each coroutine destroys its own image when its move ends.
+		foreach (var image in objects) {
 			image.SetHidden (false);
 			float r = self.incentivePanel.GetRectTransformSize ().x * 0.75f;
 			double radians = Game.rand.NextDouble () * Math.PI * 2;

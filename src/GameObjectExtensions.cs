@@ -136,15 +136,13 @@ public static class GameObjectRectTransformExtensions {
 
     /// <summary>
     /// Places the top edge at the given local y for a centred pivot. The pivot correction uses this
-    /// object's own height, not the parent's. The Left, Right and Bottom variants follow the same
-    /// pattern.
+    /// object's own height. The Left, Right and Bottom variants follow the same pattern.
     /// </summary>
     public static void SetRectTransformLocalPositionTop(this GameObject self, float top) {
         var height = self.GetRectTransformSize().y;
         var abs = top - height / 2;
         var pivot = self.GetComponent<RectTransform>().pivot;
-        var parentHeight = self.GetRectTransformSize().y;
-        abs += parentHeight * (pivot.y - 0.5f);
+        abs += height * (pivot.y - 0.5f);
         self.SetRectTransformLocalPositionY(abs);
     }
 
@@ -152,8 +150,7 @@ public static class GameObjectRectTransformExtensions {
         var width = self.GetRectTransformSize().x;
         var abs = left + width / 2;
         var pivot = self.GetComponent<RectTransform>().pivot;
-        var parentWidth = self.GetRectTransformSize().x;
-        abs += parentWidth * (pivot.x - 0.5f);
+        abs += width * (pivot.x - 0.5f);
         self.SetRectTransformLocalPositionX(abs);
     }
 
@@ -161,8 +158,7 @@ public static class GameObjectRectTransformExtensions {
         var width = self.GetRectTransformSize().x;
         var abs = right - width / 2;
         var pivot = self.GetComponent<RectTransform>().pivot;
-        var parentWidth = self.GetRectTransformSize().x;
-        abs += parentWidth * (pivot.x - 0.5f);
+        abs += width * (pivot.x - 0.5f);
         self.SetRectTransformLocalPositionX(abs);
     }
 
@@ -170,8 +166,7 @@ public static class GameObjectRectTransformExtensions {
         var height = self.GetRectTransformSize().y;
         var abs = bottom + height / 2;
         var pivot = self.GetComponent<RectTransform>().pivot;
-        var parentHeight = self.GetRectTransformSize().y;
-        abs += parentHeight * (pivot.y - 0.5f);
+        abs += height * (pivot.y - 0.5f);
         self.SetRectTransformLocalPositionY(abs);
     }
 

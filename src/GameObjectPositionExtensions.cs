@@ -88,8 +88,7 @@ public static class GameObjectPositionExtensions {
 
     public static Bounds GetBounds(this GameObject self) {
         if (self.GetComponent<Renderer>() != null) {
-            Bounds bounds = self.GetComponent<Renderer>().bounds;
-            return bounds;
+            return self.GetComponent<Renderer>().bounds;
         }
 
         return default(Bounds);
@@ -109,8 +108,7 @@ public static class GameObjectPositionExtensions {
 
     public static Rect GetRect(this GameObject self) {
         if (self.GetComponent<RectTransform>() != null) {
-            Rect rect = self.GetComponent<RectTransform>().rect;
-            return rect;
+            return self.GetComponent<RectTransform>().rect;
         }
 
         return Rect.zero;
@@ -150,11 +148,9 @@ public static class GameObjectPositionExtensions {
 
     public static float GetWidth(this GameObject self) {
         if (self.GetComponent<Renderer>() != null) {
-            Bounds bounds = self.GetComponent<Renderer>().bounds;
-            return bounds.size.x;
+            return self.GetComponent<Renderer>().bounds.size.x;
         } else if (self.GetComponent<RectTransform>() != null) {
-            Rect rect = self.GetComponent<RectTransform>().rect;
-            return rect.width;
+            return self.GetComponent<RectTransform>().rect.width;
         }
 
         // Without a Renderer or RectTransform, the width spans the children's outer edges. With no
@@ -182,11 +178,9 @@ public static class GameObjectPositionExtensions {
 
     public static float GetHeight(this GameObject self) {
         if (self.GetComponent<Renderer>() != null) {
-            Bounds bounds = self.GetComponent<Renderer>().bounds;
-            return bounds.size.y;
+            return self.GetComponent<Renderer>().bounds.size.y;
         } else if (self.GetComponent<RectTransform>() != null) {
-            Rect rect = self.GetComponent<RectTransform>().rect;
-            return rect.height;
+            return self.GetComponent<RectTransform>().rect.height;
         }
 
         // Same child-span rule as GetWidth, applied to the vertical edges.
@@ -213,11 +207,9 @@ public static class GameObjectPositionExtensions {
 
     public static Vector2 GetSize(this GameObject self) {
         if (self.GetComponent<Renderer>() != null) {
-            Bounds bounds = self.GetComponent<Renderer>().bounds;
-            return bounds.size;
+            return self.GetComponent<Renderer>().bounds.size;
         } else if (self.GetComponent<RectTransform>() != null) {
-            Rect rect = self.GetComponent<RectTransform>().rect;
-            return rect.size;
+            return self.GetComponent<RectTransform>().rect.size;
         }
 
         // Objects without a Renderer or RectTransform report a zero size here, unlike GetWidth and

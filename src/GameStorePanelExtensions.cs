@@ -51,7 +51,7 @@ public static class GameStorePanelExtensions {
     });
 
     self.storeBuyBtn.SetRectTransformHeightToFactorOfParent(0.08695652f, true);
-    var storeBuyBtnPadding = self.storeCloseBtn.GetWidth() * 0.4032258f;
+    var storeBuyBtnPadding = closeBtnPadding;
     self.storeBuyBtn.SetRectTransformLocalPositionRight(self.storePanel.GetRectTransformLocalRight() - storeBuyBtnPadding);
     self.storeBuyBtn.SetRectTransformLocalPositionBottom(self.storePanel.GetRectTransformLocalBottom() + storeBuyBtnPadding);
     self.storeBuyBtn.GetComponent<Button>().onClick.AddListener( () => self.HandleBuyCoinsGems() );

@@ -142,7 +142,7 @@ public class StoreManager : MonoBehaviour
 
     public static void IncrementCoins(int amount) {
         VirtualCurrency coinCurrency = GetCoinCurrency ();
-        ((VirtualItem)(coinCurrency)).Give(amount);
+        coinCurrency.Give(amount);
     }
 
     /// <summary>
@@ -156,7 +156,7 @@ public class StoreManager : MonoBehaviour
             amount = numberOfCoins;
         }
 
-        ((VirtualItem)(coinCurrency)).Take(amount);
+        coinCurrency.Take(amount);
     }
 
 
@@ -173,13 +173,13 @@ public class StoreManager : MonoBehaviour
 
     public static void IncrementGems(int amount = 1) {
         VirtualCurrency gemCurrency = GetGemCurrency ();
-        ((VirtualItem)(gemCurrency)).Give(amount);
+        gemCurrency.Give(amount);
 
     }
 
     public static void DecrementGems(int amount = 1) {
         VirtualCurrency gemCurrency = GetGemCurrency ();
-        ((VirtualItem)(gemCurrency)).Take(amount);
+        gemCurrency.Take(amount);
     }
 
     /// <summary>
@@ -230,17 +230,17 @@ public class StoreManager : MonoBehaviour
     /// </summary>
     public static void BuyRag()	{
         VirtualGood ragGood = GetRagGood ();
-        ((PurchasableVirtualItem)(ragGood)).Buy("rag");
+        ragGood.Buy("rag");
     }
 
     public static void GiveRag(){
         VirtualGood ragGood = GetRagGood ();
-        ((VirtualItem)(ragGood)).Give(1);
+        ragGood.Give(1);
     }
 
     public static void LoseRag() {
         VirtualGood ragGood = GetRagGood ();
-        ((VirtualItem)(ragGood)).Take(1);
+        ragGood.Take(1);
     }
 
     public static void StartInAppBilling() {

@@ -195,8 +195,7 @@ public class Zone
 		
 		// For example, 2034 has ones digit 4, which gives 0.5.
 		float bulletSpeedIndex = (int)tile % 10;
-		float bulletSpeedInterval = (bulletSpeedIndex + 1f) / 10f;
-		return bulletSpeedInterval;
+		return (bulletSpeedIndex + 1f) / 10f;
 	}
 	
 	public static float GetLepShootBulletInterval(ZoneTile tile)
